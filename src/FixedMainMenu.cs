@@ -1,0 +1,32 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class FixedMainMenu : UIBase
+{
+    public static FixedMainMenu Ins;
+
+    public override void OnInti()
+    {
+        Ins = this;
+    }
+
+    /// <summary>
+    /// Argument 0 marks a menu entry that is not open yet. Any other value must be the integer of a
+    /// UIForm member, or Enum.Parse throws.
+    /// </summary>
+    public void ShowUI(int i)
+    {
+        if (i== 0)
+        {
+            UIMgr.Ins.Tips("暂未开放");
+            return;
+        }
+        
+        UIMgr.Ins.OpenUI((UIForm)System.Enum.Parse(typeof(UIForm), i.ToString()));
+        // Form 16 also reports a "go fish" analytics point.
+        if (i == 16)
+        {
+            TreasureMap.Ins.SetPoint("go fish", "{}");
+        }
+    }
+}

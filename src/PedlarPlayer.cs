@@ -1,0 +1,17 @@
+using UnityEngine;
+using DG.Tweening;
+using UnityEngine.UI;
+using LitJson;
+
+public class PedlarPlayer : MonoBehaviour
+{
+
+    private void Start()
+    {
+    }
+
+    private void Update()
+    {
+
+    }
+}
