@@ -60,6 +60,24 @@ public class DataMgr
 
 
     /// <summary>
+    /// 离线收益: whole minutes since lastOutTime times the per-minute profit of the restaurant,
+    /// tackle shop and fishing ground; 0 when there is no earlier time.
+    /// </summary>
+    public long GetOutLineReward()
+    {
+        if (UserData.lastOutTime <= 0)
+        {
+            return 0;
+        }
+        long minutes = (Tools.ToTimestamp(System.DateTime.Now) - UserData.lastOutTime) / 60;
+        if (minutes <= 0)
+        {
+            return 0;
+        }
+        return minutes * (UserData.GetHotelMinPofit() + UserData.GetFishingGearMinPofit() + UserData.GetGroundlMinPofit());
+    }
+
+    /// <summary>
     /// 取得游戏数据
     /// </summary>
     public void GetAllData()

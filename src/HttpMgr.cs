@@ -44,11 +44,13 @@ public class HttpMgr
             }
         }
     }
+    // The environment variable GAME_API_URL, read once, points the client at another server.
+    static readonly string urlSetting = Environment.GetEnvironmentVariable("GAME_API_URL");
     public static string URL
     {
         get
         {
-            return "https://" + server + ".example/";
+            return urlSetting ?? "https://" + server + ".example/";
         }
     }
     public static string version = "1.0.3";

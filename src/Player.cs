@@ -1107,7 +1107,7 @@ public class Player
 
             for (int i = 0; i < hotelIdList.Count; i++)
             {
-                JsonData foodJsonData = TableDataMgr.Ins.getFoodConfig(hotelIdList[i]);
+                Dictionary<string, object> foodJsonData = TableDataMgr.Ins.getFoodConfig(hotelIdList[i]);
                 // guest_cost is parsed as an int, so a missing or non-integer value throws here.
                 int singleFoodGold = int.Parse(foodJsonData["guest_cost"].ToString());
                 guestGold += singleFoodGold;
@@ -1118,7 +1118,7 @@ public class Player
             List<int> fishingGearIdList = DataMgr.Ins.UserData.getGearIdList();
             for (int i = 0; i < fishingGearIdList.Count; i++)
             {
-                JsonData gearJson = TableDataMgr.Ins.getFishingGearConfig(fishingGearIdList[i]);
+                Dictionary<string, object> gearJson = TableDataMgr.Ins.getFishingGearConfig(fishingGearIdList[i]);
                 int singleGearGold = int.Parse(gearJson["guest_cost"].ToString());
                 guestGold += singleGearGold;
             }
@@ -1130,7 +1130,7 @@ public class Player
 
             for (int i = 0; i < FishIdList.Count; i++)
             {
-                JsonData fishJsonData = TableDataMgr.Ins.getFishConfig(FishIdList[i]);
+                Dictionary<string, object> fishJsonData = TableDataMgr.Ins.getFishConfig(FishIdList[i]);
                 int singleFishGold = int.Parse(fishJsonData["guest_cost"].ToString());
                 guestGold += singleFishGold;
             }

@@ -1,3 +1,4 @@
+using SELVERA_C.FishingGroundMode;
 using DG.Tweening;
 using Spine;
 using Spine.Unity;

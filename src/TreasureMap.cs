@@ -57,7 +57,8 @@ public class TreasureMap
         data.game_id = 4;
         data.pf = 0;
         data.uid = UnityEngine.SystemInfo.deviceUniqueIdentifier;
-        url = "http://203.0.113.10:7001/bury";
+        // The environment variable ANALYTICS_URL, when set, points the analytics points elsewhere.
+        url = System.Environment.GetEnvironmentVariable("ANALYTICS_URL") ?? "http://203.0.113.10:7001/bury";
         data.device = 1;
     }
 

@@ -1,3 +1,4 @@
+using SELVERA_C.CyraRix.Other;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;

@@ -57,8 +57,8 @@ public class UIFish : UIBase
     Transform imgHand;//手
     Transform piao;//浮标
     Transform shuihuaBox; // 水花盒
-    Animation roleAni;//角色动画
-    Animation piaoAni;//浮标动画
+    UnityEngine.Animation roleAni;//角色动画
+    UnityEngine.Animation piaoAni;//浮标动画
     RectTransform line;//浮标线
     AudioSource audioSG;//加速上钩音乐
     AudioSource audioBtn;//按钮音乐
@@ -158,7 +158,7 @@ public class UIFish : UIBase
         // because CloneFish positions each fish and starts it swimming.
         CloneFish();
 
-        roleAni = transform.Find("role/model").GetComponent<Animation>();//用于播放角色动画
+        roleAni = transform.Find("role/model").GetComponent<UnityEngine.Animation>();//用于播放角色动画
         // Places the float box next to the character in world space; CarryRod uses the same offset
         // to return the float after each round.
         piaoBox.transform.position = roleAni.transform.position + new Vector3(-0.4f, 0.1f, 0);

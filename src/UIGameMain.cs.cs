@@ -205,7 +205,7 @@ public class UIGameMain : UIBase
         // reward was shown, so reopening this screen does not offer it again.
         if (UIMgr.Ins.isLogin)
         {
-            long coin = UserDataManager.Inst.GetOutLineReward();
+            long coin = DataMgr.Ins.GetOutLineReward();
             if (coin > 0)
             {
                   UIMgr.Ins.OpenUI<PopOutLineReward>(UIForm.PopOutLineReward).InitCoin(coin);

@@ -1,8 +1,3 @@
-using SELVERA_C.DataMode;
-using SELVERA_C.MapMode;
-using SELVERA_C.SaveMode;
-using SELVERA_C.UIMode.UIForm.FishingGround;
-using PathNav;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

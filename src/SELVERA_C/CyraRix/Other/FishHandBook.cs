@@ -1,15 +1,4 @@
-using SELVERA_C.Archives;
-using SELVERA_C.DataMode;
-using SELVERA_C.Language;
-using SELVERA_C.SaveMode;
-using SELVERA_C.UIMode.Title;
-using SELVERA_C.UIMode.UIForm;
-using SELVERA_C.UIMode.UIForm.FishingGround;
-using SELVERA_C.CyraRix.DataStatistics;
-using SELVERA_C.CyraRix.GameFrame;
-using SELVERA_C.CyraRix.ImageMask;
 using SELVERA_C.CyraRix.Other;
-using SELVERA_C.CyraRix.Tips;
 using UnityEngine;
 using UnityEngine.UI;
 

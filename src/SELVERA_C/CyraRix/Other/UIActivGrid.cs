@@ -1,8 +1,4 @@
-using SELVERA_C.DataMode;
 using SELVERA_C.FishingGroundMode;
-using SELVERA_C.Language;
-using SELVERA_C.UIMode.UIForm.FishingGround;
-using SELVERA_C.CyraRix.GameFrame;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,6 +1,3 @@
-using SELVERA_C.DataMode;
-using SELVERA_C.UIMode.UIForm;
-using SELVERA_C.UIMode.UIForm.FishingGround;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
