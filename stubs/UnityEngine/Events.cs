@@ -23,8 +23,8 @@ namespace UnityEngine.Events
         {
             int dot = method.IndexOf('.');
             string typeName = method.Substring(0, dot), name = method.Substring(dot + 1);
-            Component c = target.components.FirstOrDefault(x => x.GetType().Name == typeName)
-                ?? throw new MissingComponentException(typeName + " on " + target.name);
+            object c = typeName == "GameObject" ? target : target.components.FirstOrDefault(x => x.GetType().Name == typeName);
+            if (c == null) throw new MissingComponentException(typeName + " on " + target.name);
             MethodInfo m = c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
                 .FirstOrDefault(x => x.Name == name && x.GetParameters().Length <= 1) ?? throw new MissingMethodException(typeName, name);
             var ps = m.GetParameters();
