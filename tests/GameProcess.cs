@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
+using System.Threading;
 
 /// <summary>The built host as its own process with its own save folder, as a player starts it.</summary>
 public sealed class GameProcess : IDisposable
@@ -39,8 +40,15 @@ public sealed class GameProcess : IDisposable
         return answer.ToString();
     }
 
+    /// <summary>Whether stderr shows the text within five seconds (analytics points arrive over HTTP).</summary>
+    public bool Logged(string text)
+    {
+        for (int i = 0; i < 50 && !Stderr.Contains(text); i++) Thread.Sleep(100);
+        return Stderr.Contains(text);
+    }
+
     /// <summary>Waits up to the given seconds for the program to end; true when it has.</summary>
-    public bool Ended(int seconds = 20) => process.WaitForExit(seconds * 1000);
+    public bool Ended(int seconds = 20) => process.WaitForExit(seconds * 1000) && process.WaitForExit(-1); // the second wait drains stderr
 
     public void Dispose()
     {

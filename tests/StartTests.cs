@@ -18,17 +18,17 @@ public class StartTests
             Assert.StartsWith("ok", game.Send("click show/gd/2"));
             game.Send("wait 8");
             Assert.Contains("UIClode(Clone)", game.Send("show"));
+            Assert.True(game.Logged("analytics: login is_new=1"));
             game.Send("quit");
             Assert.True(game.Ended());
-            Assert.Contains("analytics: login is_new=1", game.Stderr);
         }
         using (var again = new GameProcess(data))
         {
             again.Send("wait 1");
             Assert.DoesNotContain("《用户协议》", again.Send("show"));
+            Assert.True(again.Logged("analytics: login is_new=0"));
             again.Send("quit");
             Assert.True(again.Ended());
-            Assert.Contains("analytics: login is_new=0", again.Stderr);
         }
     }
 
