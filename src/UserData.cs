@@ -473,12 +473,8 @@ public class UserData
     /// <param name="buildName">建筑名</param>
     public void setBuildIncome(string buildName, int income)
     {
-        // Only updates buildings that already have an entry. An unknown name is ignored, and
-        // nothing in this class adds entries.
-        if (bulidIncomeMap.ContainsKey(buildName))
-        {
-            this.bulidIncomeMap[buildName] = income.ToString();
-        }
+        // Adds the building's entry or updates it.
+        this.bulidIncomeMap[buildName] = income.ToString();
     }
 
     /// <summary>
