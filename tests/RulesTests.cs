@@ -4,9 +4,12 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
+// Tests that run the host as their own process run side by side; those that call the game in this
+// process share its statics and go one at a time in the "in-process" collection.
+[assembly: CollectionBehavior(MaxParallelThreads = 16)]
 
 /// <summary>The rules that every job rests on: reading tables and the game's timers.</summary>
+[Collection("in-process")]
 public class RulesTests
 {
     [Fact]

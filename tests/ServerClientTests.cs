@@ -10,6 +10,7 @@ using Xunit;
 /// its state in statics, so this is the one test that boots it in the test process; it takes the
 /// scene down again at its end.
 /// </summary>
+[Collection("in-process")]
 public class ServerClientTests
 {
     static void FramesUntil(Func<bool> done)

@@ -45,9 +45,16 @@ namespace Host
             return "bye\n";
         }
 
+        /// <summary>Runs frames in real time, as the player would let the game run: the game reads the wall clock too.</summary>
         static string Wait(float seconds)
         {
-            for (int i = 0, n = (int)Math.Round(seconds / Scene.FrameTime); i < n && !Engine.QuitRequested; i++) Scene.Frame();
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            for (int i = 0, n = (int)Math.Round(seconds / Scene.FrameTime); i < n && !Engine.QuitRequested; i++)
+            {
+                int due = (int)(i * 1000 * Scene.FrameTime - clock.ElapsedMilliseconds);
+                if (due > 0) System.Threading.Thread.Sleep(due);
+                Scene.Frame();
+            }
             return "ok\n";
         }
 
