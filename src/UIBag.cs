@@ -112,8 +112,8 @@ public class UIBag : UIBase
                 obj.name = VARIABLE.Key.ToString();
                 var g = obj.GetComponent<UIBagGrid>();
                 bagGridMap.Add(VARIABLE.Key,g);
-                g.Init(VARIABLE.Key);
             }
+            bagGridMap[VARIABLE.Key].Init(VARIABLE.Key);
         }
 
         // Forces the layout to update at once so the scroll content size includes the newly added

@@ -284,7 +284,7 @@ public class UIFish : UIBase
         // CarryRod until the player has dealt with the surprise.
         transform.Find("defeat_box").GetComponent<Button>().onClick.AddListener(() =>
         {
-            resultBox.gameObject.SetActive(false);
+            defeatBox.gameObject.SetActive(false);
             line.gameObject.SetActive(true);
             barShow = true;
             startStatus = 2;

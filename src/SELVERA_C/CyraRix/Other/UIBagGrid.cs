@@ -25,14 +25,13 @@ namespace SELVERA_C.CyraRix.Other
 
             iconButton = transform.GetComponent<Button>();
             iconButton.onClick.AddListener(IconOnClick);
-
-            // Holds the map returned by the user data; counts are decremented here and written
-            // back through updateUserFishCount.
-            userFishMap = DataMgr.Ins.UserData.getUserFishMap();
         }
 
         public void Init(int id)
         {
+            // Taken afresh each time the row is shown; counts are decremented here and written
+            // back through updateUserFishCount.
+            userFishMap = DataMgr.Ins.UserData.getUserFishMap();
             icon.sprite = Resources.Load<Sprite>("Res/" + TableDataMgr.Ins.fishList[id]["img"].ToString());
             // Throws if the fish id is absent from the user's fish map.
             number.text = userFishMap [id].ToString();
