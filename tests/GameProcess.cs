@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
+using System.Threading;
 
 /// <summary>The built host as its own process with its own save folder, as a player starts it.</summary>
 public sealed class GameProcess : IDisposable
@@ -28,6 +29,15 @@ public sealed class GameProcess : IDisposable
 
     public string Stderr { get { lock (stderr) return stderr.ToString(); } }
 
+    /// <summary>Waits up to the given seconds of real time for a text on stderr, such as an analytics point
+    /// that the stand-in server takes on its own thread; true when it came.</summary>
+    public bool Told(string text, int seconds = 10)
+    {
+        for (var clock = Stopwatch.StartNew(); clock.Elapsed.TotalSeconds < seconds; Thread.Sleep(20))
+            if (Stderr.Contains(text)) return true;
+        return false;
+    }
+
     /// <summary>Sends one command and returns its answer (up to the empty line that ends it).</summary>
     public string Send(string command)
     {
@@ -39,8 +49,13 @@ public sealed class GameProcess : IDisposable
         return answer.ToString();
     }
 
-    /// <summary>Waits up to the given seconds for the program to end; true when it has.</summary>
-    public bool Ended(int seconds = 20) => process.WaitForExit(seconds * 1000);
+    /// <summary>Waits up to the given seconds for the program to end; true when it has (and its stderr is read).</summary>
+    public bool Ended(int seconds = 20)
+    {
+        if (!process.WaitForExit(seconds * 1000)) return false;
+        process.WaitForExit();
+        return true;
+    }
 
     public void Dispose()
     {

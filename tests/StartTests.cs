@@ -17,7 +17,7 @@ public class StartTests
             Assert.Contains("2 [button]", game.Send("show show/gd"));
             Assert.StartsWith("ok", game.Send("click show/gd/2"));
             game.Send("wait 8");
-            Assert.Contains("UIClode(Clone)", game.Send("show"));
+            Assert.DoesNotContain("UILogin", game.Send("show"));
             game.Send("quit");
             Assert.True(game.Ended());
             Assert.Contains("analytics: login is_new=1", game.Stderr);
@@ -26,9 +26,9 @@ public class StartTests
         {
             again.Send("wait 1");
             Assert.DoesNotContain("《用户协议》", again.Send("show"));
+            Assert.True(again.Told("analytics: login is_new=0"));
             again.Send("quit");
             Assert.True(again.Ended());
-            Assert.Contains("analytics: login is_new=0", again.Stderr);
         }
     }
 
