@@ -47,8 +47,13 @@ public sealed class GameProcess : IDisposable
         return Stderr.Contains(text);
     }
 
-    /// <summary>Waits up to the given seconds for the program to end; true when it has.</summary>
-    public bool Ended(int seconds = 20) => process.WaitForExit(seconds * 1000) && process.WaitForExit(-1); // the second wait drains stderr
+    /// <summary>Waits up to the given seconds for the program to end; true when it has (and its stderr is read).</summary>
+    public bool Ended(int seconds = 20)
+    {
+        if (!process.WaitForExit(seconds * 1000)) return false;
+        process.WaitForExit();
+        return true;
+    }
 
     public void Dispose()
     {

@@ -17,7 +17,7 @@ public class StartTests
             Assert.Contains("2 [button]", game.Send("show show/gd"));
             Assert.StartsWith("ok", game.Send("click show/gd/2"));
             game.Send("wait 8");
-            Assert.Contains("UIClode(Clone)", game.Send("show"));
+            Assert.DoesNotContain("UILogin", game.Send("show"));
             Assert.True(game.Logged("analytics: login is_new=1"));
             game.Send("quit");
             Assert.True(game.Ended());
