@@ -18,7 +18,7 @@ public class FishingTests
     }
 
     /// <summary>A later start: past the login, the menu's fishing button, then the centred card of the carousel.</summary>
-    static GameProcess FishAtFirstGround(string userData)
+    internal static GameProcess FishAtFirstGround(string userData)
     {
         var game = new GameProcess(Save(userData));
         game.Send("wait 10");
@@ -52,7 +52,7 @@ public class FishingTests
     }
 
     /// <summary>Rounds until a fish is caught; surprises are dealt with on the way. Returns the fish's name.</summary>
-    static string Catch(GameProcess game)
+    internal static string Catch(GameProcess game)
     {
         for (int i = 0; i < 15; i++)
         {

@@ -85,6 +85,7 @@ namespace UnityEngine.UI
     {
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
         public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
+        public ToggleGroup group { get; set; }
         bool on = true;
         public bool isOn
         {
@@ -92,7 +93,10 @@ namespace UnityEngine.UI
             set
             {
                 if (on == value) return;
+                // A group keeps one toggle on unless it allows none; one turned on turns the others off.
+                if (!value && group != null && !group.allowSwitchOff && !Array.Exists(group.GetComponentsInChildren<Toggle>(true), t => t != this && t.isOn)) return;
                 on = value;
+                if (value && group != null) foreach (var t in group.GetComponentsInChildren<Toggle>(true)) if (t != this) t.isOn = false;
                 if (!gameObject.isAsset) onValueChanged.Invoke(value);
             }
         }
@@ -100,6 +104,11 @@ namespace UnityEngine.UI
         {
             if (IsActive() && interactable) isOn = !isOn;
         }
+    }
+
+    public class ToggleGroup : UIBehaviour
+    {
+        public bool allowSwitchOff { get; set; }
     }
 
     public class Slider : Selectable
