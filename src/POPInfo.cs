@@ -86,7 +86,7 @@ public class POPInfo : UIBase
         }
         else
         {
-            transform.Find("Win/des_value").gameObject.SetActive(false);
+            transform.Find("Win/des_value").gameObject.SetActive(true);
             transform.Find("Win/des_value").GetComponent<Text>().text = topinfo.des_value;
         }
 

@@ -179,6 +179,7 @@ public class UIKitchen : UIBase
             transformContent1CookFood.Find("food2/num").gameObject.SetActive(true);
             transformContent1CookFood.Find("food2/food_icon").gameObject.SetActive(false);
             transformContent1CookFood.Find("food2/food_icon0").gameObject.SetActive(true);
+            transformContent1CookFood.Find("food2").GetComponent<Button>().onClick.RemoveListener(unlockCookFood);
             transformContent1CookFood.Find("food2").GetComponent<Button>().onClick.AddListener(unlockCookFood);
         }
 
@@ -976,7 +977,7 @@ public class UIKitchen : UIBase
             {
                 //扣除食材，添加对应金币，循环中减食材数量
                 int addCoin =  UpdateUserData(fishId, fishCount, foodId, fishCount);
-                Dictionary<string, object> foodData = TableDataMgr.Ins.getFoodConfig(fishId);
+                Dictionary<string, object> foodData = TableDataMgr.Ins.getFoodConfig(foodId);
                 FlyText.Ins.flyTexture[2] = Resources.Load<Sprite>("Res/" + foodData["img"].ToString());
                 FlyText.Ins.PlayFly(FlyType.Cook);
                 flyCoin(addCoin);

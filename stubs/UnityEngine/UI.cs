@@ -85,6 +85,7 @@ namespace UnityEngine.UI
     {
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
         public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
+        public ToggleGroup group { get; set; }
         bool on = true;
         public bool isOn
         {
@@ -93,12 +94,25 @@ namespace UnityEngine.UI
             {
                 if (on == value) return;
                 on = value;
+                if (value && group != null) group.NotifyToggleOn(this);
                 if (!gameObject.isAsset) onValueChanged.Invoke(value);
             }
         }
         public virtual void OnPointerClick(PointerEventData eventData)
         {
+            if (group != null && !group.allowSwitchOff && isOn) return;
             if (IsActive() && interactable) isOn = !isOn;
+        }
+    }
+
+    /// <summary>Tabs: turning one toggle of the group on turns the others (under the group's node) off.</summary>
+    public class ToggleGroup : UIBehaviour
+    {
+        public bool allowSwitchOff { get; set; }
+        internal void NotifyToggleOn(Toggle on)
+        {
+            foreach (var t in GetComponentsInChildren<Toggle>(true))
+                if (t != on && t.group == this) t.isOn = false;
         }
     }
 
