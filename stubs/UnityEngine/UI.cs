@@ -96,19 +96,26 @@ namespace UnityEngine.UI
                 // A group keeps one toggle on unless it allows none; one turned on turns the others off.
                 if (!value && group != null && !group.allowSwitchOff && !Array.Exists(group.GetComponentsInChildren<Toggle>(true), t => t != this && t.isOn)) return;
                 on = value;
-                if (value && group != null) foreach (var t in group.GetComponentsInChildren<Toggle>(true)) if (t != this) t.isOn = false;
+                if (value && group != null) group.NotifyToggleOn(this);
                 if (!gameObject.isAsset) onValueChanged.Invoke(value);
             }
         }
         public virtual void OnPointerClick(PointerEventData eventData)
         {
+            if (group != null && !group.allowSwitchOff && isOn) return;
             if (IsActive() && interactable) isOn = !isOn;
         }
     }
 
+    /// <summary>Tabs: turning one toggle of the group on turns the others (under the group's node) off.</summary>
     public class ToggleGroup : UIBehaviour
     {
         public bool allowSwitchOff { get; set; }
+        internal void NotifyToggleOn(Toggle on)
+        {
+            foreach (var t in GetComponentsInChildren<Toggle>(true))
+                if (t != on && t.group == this) t.isOn = false;
+        }
     }
 
     public class Slider : Selectable
