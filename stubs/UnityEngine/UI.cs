@@ -85,7 +85,9 @@ namespace UnityEngine.UI
     {
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
         public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
+        public ToggleGroup group { get; set; }
         bool on = true;
+        /// <summary>Turning one on turns the others of its group off first (the group's toggles are found under it).</summary>
         public bool isOn
         {
             get => on;
@@ -93,14 +95,19 @@ namespace UnityEngine.UI
             {
                 if (on == value) return;
                 on = value;
+                if (value && group != null)
+                    foreach (var t in group.GetComponentsInChildren<Toggle>(true)) if (t != this && t.group == group) t.isOn = false;
                 if (!gameObject.isAsset) onValueChanged.Invoke(value);
             }
         }
+        /// <summary>A tap on the toggle that is on in its group leaves it on.</summary>
         public virtual void OnPointerClick(PointerEventData eventData)
         {
-            if (IsActive() && interactable) isOn = !isOn;
+            if (IsActive() && interactable && !(on && group != null)) isOn = !isOn;
         }
     }
+
+    public class ToggleGroup : UIBehaviour { }
 
     public class Slider : Selectable
     {
