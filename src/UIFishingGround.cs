@@ -197,10 +197,13 @@ public class UIFishingGround : UIBase
                 int startSeconds = DataMgr.Ins.UserData.activeList[key.ToString()];
                 int duration = (int)TableDataMgr.Ins.fishActiveList[key]["time"];
                 int remain = startSeconds + duration - nowSeconds;
-                // An expired event is dropped from the player data, and its row keeps whatever
-                // state it showed before.
+                // An expired event is dropped from the player data, and its row shows it can be
+                // started again.
                 if (remain <= 0)
+                {
                     DataMgr.Ins.UserData.activeList.Remove(key.ToString());
+                    value.RefType();
+                }
                 else
                     value.RefTimer(remain);
             }

@@ -52,7 +52,7 @@ public class FishingTests
     }
 
     /// <summary>Rounds until a fish is caught; surprises are dealt with on the way. Returns the fish's name.</summary>
-    static string Catch(GameProcess game)
+    internal static string Catch(GameProcess game)
     {
         for (int i = 0; i < 15; i++)
         {

@@ -101,7 +101,9 @@ namespace SELVERA_C.CyraRix.Other
         public void PutFish()
         {
             // The same fish may appear in the encyclopedia grid and both bag lists; each present
-            // grid is updated so they stay consistent.
+            // grid is updated so they stay consistent. The bag's row took its count when the bag
+            // was last open: it is read again first, so both rows use the same one fish.
+            if (UIBag.bagGridMap.ContainsKey(id)) UIBag.bagGridMap[id].Init(id);
             if (UIFishingGround.fishGridMap.ContainsKey(id))
             {
                 UIFishingGround.fishGridMap[id].BeInclude(id);
@@ -117,9 +119,6 @@ namespace SELVERA_C.CyraRix.Other
             // Set before CloseUI so the page reflects the included state if shown again.
             m_Type = FisheryType.Include;
             UIMgr.Ins.CloseUI();
-            // Prestige is also added inside UIFishGrid.BeInclude when the fish was not yet
-            // included.
-            DataMgr.Ins.UserData.prestige += (int)TableDataMgr.Ins.fishList[id]["popularity"];
             AchievementMgr.Ins.updatePro(TaskAchievType.ShouJiAiHao, 1);
             TaskMgr.Ins.updatePro(TaskAchievType.ShouJiAiHao, 1);
         }

@@ -50,12 +50,12 @@ namespace SELVERA_C.CyraRix.Other
         {
             if (userFishMap.ContainsKey(id))
             {
-                // Uses one fish per inclusion; at zero the grid removes itself from the lookup
-                // before being destroyed so later lookups miss it.
+                // Uses one fish per inclusion; at zero the grid removes itself from its screen's
+                // lookup before being destroyed so later lookups miss it.
                 DataMgr.Ins.UserData.updateUserFishCount(id, --userFishMap[id]);
                 if (userFishMap[id] <= 0)
                 {
-                    UIFishingGround.bagGridMap.Remove(id);
+                    (UIBag.bagGridMap.ContainsValue(this) ? UIBag.bagGridMap : UIFishingGround.bagGridMap).Remove(id);
                     GameObject.Destroy(gameObject);
                 }
                 else
