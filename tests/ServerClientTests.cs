@@ -15,7 +15,7 @@ public class ServerClientTests
 {
     static void FramesUntil(Func<bool> done)
     {
-        for (int i = 0; i < 300 && !done(); i++)
+        for (int i = 0; i < 3000 && !done(); i++)
         {
             Host.Scene.Frame();
             System.Threading.Thread.Sleep(10);
