@@ -8,7 +8,7 @@ using UnityEngine.UI;
 namespace DG.Tweening
 {
     public delegate void TweenCallback();
-    public enum Ease { Unset, Linear, OutQuad }
+    public enum Ease { Linear, OutQuad }
     public enum LoopType { Restart, Yoyo, Incremental }
 
     public abstract class Tween
@@ -19,7 +19,7 @@ namespace DG.Tweening
         internal LoopType loopType;
         internal Ease ease = Ease.OutQuad;
         internal TweenCallback onComplete;
-        internal bool started, finished;
+        internal bool started;
         internal abstract void Begin();
         internal abstract void Apply(float t, int loop);
     }
@@ -82,7 +82,6 @@ namespace DG.Tweening
                     t.Apply(Eased(t.ease, local), loop);
                     if (!done) continue;
                     tweens.Remove(t);
-                    t.finished = true;
                     t.onComplete?.Invoke();
                 }
                 catch (Exception e)

@@ -113,7 +113,7 @@ namespace UnityEngine
                     if (nowActive)
                     {
                         if (!t.go.activeInHierarchy) break;
-                        if (!behaviours.Contains(b)) behaviours.Add(b);
+                        Register(b);
                         Activate(b);
                     }
                     else

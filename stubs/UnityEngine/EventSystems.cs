@@ -13,8 +13,6 @@ namespace UnityEngine.EventSystems
     public class BaseEventData
     {
         public GameObject selectedObject { get; set; }
-        public bool used { get; private set; }
-        public void Use() => used = true;
     }
 
     public class PointerEventData : BaseEventData
@@ -23,9 +21,6 @@ namespace UnityEngine.EventSystems
         public Vector2 delta { get; set; }
         public Vector2 pressPosition { get; set; }
         public Camera enterEventCamera => null;
-        public Camera pressEventCamera => null;
-        public GameObject pointerDrag { get; set; }
-        public GameObject pointerPress { get; set; }
     }
 
     public interface IEventSystemHandler { }

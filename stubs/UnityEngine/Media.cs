@@ -20,14 +20,12 @@ namespace UnityEngine
     {
         public string playing { get; private set; }
         public void CrossFade(string animation) => playing = animation;
-        public bool Play(string animation) { playing = animation; return true; }
     }
 
     public sealed class Animator : Behaviour
     {
         [NonSerialized] readonly Dictionary<string, int> ints = new Dictionary<string, int>();
         public void SetInteger(string name, int value) => ints[name] = value;
-        public int GetInteger(string name) => ints.TryGetValue(name, out var v) ? v : 0;
     }
 
     public class Collider2D : Behaviour { }

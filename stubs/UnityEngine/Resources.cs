@@ -13,7 +13,6 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         public string text { get; internal set; }
-        public byte[] bytes => System.Text.Encoding.UTF8.GetBytes(text);
     }
 
     public class Texture : Object
@@ -47,7 +46,6 @@ namespace UnityEngine
 
     public class AudioClip : Object
     {
-        public float length { get; internal set; }
     }
 
     public static class Resources

@@ -12,21 +12,16 @@ namespace UnityEngine
     public static class Time
     {
         public static float time { get; private set; }
-        public static float unscaledTime { get; private set; }
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float timeScale { get; set; } = 1;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static int frameCount { get; private set; }
-        public static float realtimeSinceStartup => unscaledTime;
 
         internal static void Advance(float dt)
         {
             unscaledDeltaTime = dt;
             deltaTime = dt * timeScale;
-            unscaledTime += dt;
             time += deltaTime;
-            frameCount++;
         }
     }
 
@@ -64,14 +59,10 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value) => Set("int", key, value);
-        public static void SetFloat(string key, float value) => Set("float", key, value);
         public static void SetString(string key, string value) => Set("string", key, value);
         public static int GetInt(string key, int defaultValue = 0) => Section("int").TryGetValue(key, out var v) ? v.GetInt32() : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0) => Section("float").TryGetValue(key, out var v) ? v.GetSingle() : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Section("string").TryGetValue(key, out var v) ? v.GetString() : defaultValue;
-        public static bool HasKey(string key) => new[] { "int", "float", "string" }.Any(k => Section(k).ContainsKey(key));
         public static void DeleteKey(string key) { foreach (var k in new[] { "int", "float", "string" }) Section(k).Remove(key); }
-        public static void DeleteAll() { foreach (var k in new[] { "int", "float", "string" }) Section(k).Clear(); }
 
         public static void Save()
         {
@@ -81,15 +72,11 @@ namespace UnityEngine
         }
     }
 
-    public enum RuntimePlatform { WindowsEditor, Android, IPhonePlayer, LinuxPlayer }
-
     public static class Application
     {
         /// <summary>The folder given by the environment variable GAME_DATA (the host's --data).</summary>
         public static string persistentDataPath => Environment.GetEnvironmentVariable("GAME_DATA") ?? Directory.GetCurrentDirectory();
         public static string version => "1.0";
-        public static RuntimePlatform platform => RuntimePlatform.Android;
-        public static bool isEditor => false;
         public static void Quit() => Engine.QuitRequested = true;
     }
 
@@ -107,8 +94,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.Error.WriteLine(message);
-        public static void LogWarning(object message) => Console.Error.WriteLine("warning: " + message);
-        public static void LogError(object message) => Console.Error.WriteLine("error: " + message);
     }
 
     public static class JsonUtility

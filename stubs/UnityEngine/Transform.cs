@@ -20,7 +20,6 @@ namespace UnityEngine
         public int childCount => children.Count;
         public Transform GetChild(int i) => children[i];
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
-        public Transform root => parentT == null ? this : parentT.root;
 
         public Vector3 position
         {
@@ -56,19 +55,12 @@ namespace UnityEngine
 
         public void Translate(Vector3 v, Space space = Space.Self) =>
             position += space == Space.Self ? rotation * v : v;
-        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
 
         public void RotateAround(Vector3 point, Vector3 axis, float angle)
         {
             Quaternion q = Quaternion.AngleAxis(angle, axis);
             position = point + q * (position - point);
             rotation = q * rotation;
-        }
-
-        public void Rotate(Vector3 euler, Space space = Space.Self)
-        {
-            Quaternion q = Quaternion.Euler(euler);
-            if (space == Space.Self) localRotation = localRotation * q; else rotation = q * rotation;
         }
 
         public void SetParent(Transform p) => SetParent(p, true);
@@ -103,16 +95,6 @@ namespace UnityEngine
             return t;
         }
 
-        public int GetSiblingIndex() => parentT == null ? Engine.roots.IndexOf(this) : parentT.children.IndexOf(this);
-        public void SetSiblingIndex(int i)
-        {
-            var list = parentT == null ? Engine.roots : parentT.children;
-            list.Remove(this);
-            list.Insert(Math.Max(0, Math.Min(i, list.Count)), this);
-        }
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public bool IsChildOf(Transform p) => this == p || (parentT != null && parentT.IsChildOf(p));
 
         public T GetComponentInParent<T>()
         {

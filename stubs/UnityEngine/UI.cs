@@ -43,12 +43,10 @@ namespace UnityEngine.UI
     public class Image : MaskableGraphic
     {
         public enum Type { Simple, Sliced, Tiled, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
         public Sprite sprite { get; set; }
         public Type type { get; set; }
         public float fillAmount { get => fill; set => fill = Mathf.Clamp01(value); }
         float fill = 1;
-        public bool preserveAspect { get; set; }
         public override void SetNativeSize()
         {
             if (sprite != null) rectTransform.sizeDelta = sprite.rect.size;
@@ -58,7 +56,6 @@ namespace UnityEngine.UI
     public class Text : MaskableGraphic
     {
         public virtual string text { get; set; } = "";
-        public int fontSize { get; set; } = 14;
         public TextAnchor alignment { get; set; }
     }
 
