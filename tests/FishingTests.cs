@@ -1,26 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Text.Json;
 using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>The tutorial, a fishing round, the grounds, the bag and the fish page, played through the host.</summary>
 public class FishingTests
 {
-    /// <summary>A save folder past the terms, holding the given UserData fields (the rest keep their defaults).</summary>
-    static string Save(string userData)
-    {
-        string dir = GameProcess.NewDataDir();
-        File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), "{\"int\": {\"uuid\": 0, \"agreement\": 1}, \"float\": {}, \"string\": {\"UserInfo1\": "
-            + JsonSerializer.Serialize(userData) + "}}");
-        return dir;
-    }
-
     /// <summary>A later start: past the login, the menu's fishing button, then the centred card of the carousel.</summary>
     internal static GameProcess FishAtFirstGround(string userData)
     {
-        var game = new GameProcess(Save(userData));
+        var game = new GameProcess(Save.Terms(userData));
         game.Send("wait 10");
         game.Send("click FixedMainMenu(Clone)/btn_fish");
         game.Send("wait 1");
@@ -98,7 +88,7 @@ public class FishingTests
     [Fact]
     public void DuringTheTutorialTheBottomButtonsOnlyShowTheTip()
     {
-        using var game = new GameProcess(Save("{\"rookie\": true}"));
+        using var game = new GameProcess(Save.Terms("{\"rookie\": true}"));
         game.Send("wait 10");
         foreach (var button in new[] { "btn_return", "bag", "change" })
         {
@@ -130,7 +120,7 @@ public class FishingTests
     [Fact]
     public void ABagRowOpensItsFishPageReadOnly()
     {
-        using var game = new GameProcess(Save("{\"rookie\": false, \"userFishMap\": {\"1\": \"2\"}}"));
+        using var game = new GameProcess(Save.Terms("{\"rookie\": false, \"userFishMap\": {\"1\": \"2\"}}"));
         game.Send("wait 10");
         game.Send("click FixedMainMenu(Clone)/btn_bag");
         string bag = game.Send("show UIBag(Clone)");

@@ -7,10 +7,13 @@ using Xunit;
 public static class Save
 {
     /// <summary>Writes a new data folder whose UserData holds the given JSON fields.</summary>
-    public static string PastTutorial(string userFields = "")
+    public static string PastTutorial(string userFields = "") =>
+        Terms("{\"rookie\":false" + (userFields.Length > 0 ? "," + userFields : "") + "}");
+
+    /// <summary>Writes a new data folder past the terms whose UserData is the given JSON.</summary>
+    public static string Terms(string user)
     {
         string dir = GameProcess.NewDataDir();
-        string user = "{\"rookie\":false" + (userFields.Length > 0 ? "," + userFields : "") + "}";
         var prefs = new JsonObject { ["int"] = new JsonObject { ["agreement"] = 1 }, ["string"] = new JsonObject { ["UserInfo1"] = user } };
         File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), prefs.ToJsonString());
         return dir;
