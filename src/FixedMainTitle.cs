@@ -104,8 +104,8 @@ public class FixedMainTitle : UIBase
         // minutes since the last saved time become offline refills. For example, 125 s gives 2.
         int timeD = (int)((System.DateTime.Now.ToUniversalTime().Ticks - 621355968000000000L) / 10000000L- timeL) / 60;
 
-        // Offline refill is capped at 20.
-        DataMgr.Ins.UserData.fishNumber = DataMgr.Ins.UserData.fishNumber + timeD >= 20 ? 20 : DataMgr.Ins.UserData.fishNumber +timeD;
+        // Offline refill only fills up to 20; a count above 20 from an ad is kept.
+        if (DataMgr.Ins.UserData.fishNumber < 20) DataMgr.Ins.UserData.fishNumber = DataMgr.Ins.UserData.fishNumber + timeD >= 20 ? 20 : DataMgr.Ins.UserData.fishNumber +timeD;
 
         while (true)
         {

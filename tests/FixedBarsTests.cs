@@ -4,17 +4,26 @@ using Xunit;
 public class FixedBarsTests
 {
     [Fact]
-    public void TitleBarShowsCoinsAndAttemptsAndAnAdAddsTwentyAttempts()
+    public void TitleBarShowsCoinsAndRefilledAttemptsAndAnAdsAttemptsSurviveARestart()
     {
-        using var game = new GameProcess(Save.PastTutorial());
-        game.Send("wait 10");
-        string title = game.Send("show FixedMainTitle(Clone)");
-        Assert.Contains("num \"5,000\"", title);
-        Assert.Contains("count \"20\"", title);
-        game.Send("click countdown/Add");
-        game.Send("click mask/gd/add");
-        game.Send("wait 3");
-        Assert.Contains("count \"40\"", game.Send("show countdown"));
+        // 17 attempts, closed two and a half minutes ago: two whole minutes refill two.
+        string data = Save.PastTutorial("\"fishNumber\":17,\"fishTime\":" + (System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 150));
+        using (var game = new GameProcess(data))
+        {
+            game.Send("wait 10");
+            string title = game.Send("show FixedMainTitle(Clone)");
+            Assert.Contains("num \"5,000\"", title);
+            Assert.Contains("count \"19\"", title);
+            game.Send("click countdown/Add");
+            game.Send("click mask/gd/add");
+            game.Send("wait 3");
+            Assert.Contains("count \"39\"", game.Send("show countdown"));
+            game.Send("quit");
+            Assert.True(game.Ended());
+        }
+        using var again = new GameProcess(data);
+        again.Send("wait 10");
+        Assert.Contains("count \"39\"", again.Send("show countdown"));
     }
 
     [Fact]
