@@ -386,7 +386,7 @@ public class UIKitchen : UIBase
             canCookFishIdList.Add(resultFishId[i]);
             canCookFoodIdList.Add(currentFishFoodIdList[curRand]);
         }
-        return true;
+        return resultFishId.Count > 0;
     }
     /// <summary>
     /// 刷新当前用户拥有鱼的样式

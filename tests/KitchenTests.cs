@@ -119,6 +119,20 @@ public class KitchenTests
     }
 
     [Fact]
+    public void WithNoRecipeTheTipShowsAndTheFirstUnlockedRecipeCooksAtOnce()
+    {
+        using var game = Kitchen("\"userFishMap\":{\"1\":\"1\"},\"gameScores\":[10,5,0,0,0]");
+        Assert.Contains("close_tip \"没有可烹饪的鱼", game.Send("show content1"));
+        game.Send("click togs/tog2");
+        game.Send("click " + Card);
+        game.Send("click Win/bottom_1/img_btn");
+        game.Send("click togs/tog1");
+        Assert.Contains("food_name \"红烧鲤鱼\"", game.Send("show btns/food0"));
+        Assert.StartsWith("ok", game.Send("drag " + Row + "/ImageDrag huoguodonghua"));
+        Assert.Contains("coin_num \"+50\"", game.Send("show FlyCoin(Clone)"));
+    }
+
+    [Fact]
     public void TheThirdSlotIsBoughtOnceForAThousandPrestigeAlsoAfterAnAdRoll()
     {
         using var game = Kitchen(Cook);
