@@ -147,8 +147,8 @@ public class POPStaff : UIBase
     }
 
     /// <summary>
-    /// Shows the staff member already assigned to the current place, or an empty info box when that
-    /// id is 0.
+    /// Shows the staff member already assigned to the current place, or an empty info box and a
+    /// select button that assigns nobody when that id is 0.
     /// </summary>
     private void ClearInfo()
     {
@@ -173,6 +173,7 @@ public class POPStaff : UIBase
             infoBox.Find("name").GetComponent<Text>().text = "角色：";
             infoBox.Find("des").GetComponent<Text>().text = "";
             infoBox.Find("icon_bg/icon").gameObject.SetActive(false);
+            btnSel.onClick.RemoveAllListeners();
         }
         else
         {

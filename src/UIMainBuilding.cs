@@ -463,8 +463,9 @@ public class UIMainBuilding : UIBase
     }
     private void WatchAds()
     {
-        // A zero time makes the cooldown check pass, so the next hire is allowed at once.
-        DataMgr.Ins.UserData.lastRecruitTime = 0;
+        // Moving the last hire back by the 600-second cooldown allows the next hire at once; the
+        // hire keeps its day for SetTodayNum (unless it was in the first ten minutes of the day).
+        DataMgr.Ins.UserData.lastRecruitTime -= 600;
         btnReset.transform.Find("2").gameObject.SetActive(false);
         btnReset.transform.Find("1").gameObject.SetActive(true);
     }
@@ -516,10 +517,15 @@ public class UIMainBuilding : UIBase
             }
             if (curChip >= needChip)
             {
-                // Promotion replaces the staff id with next_id and carries over the leftover
-                // chips. Add throws if next_id is already owned.
+                // Promotion replaces the staff id with next_id, also in the post that held it, and
+                // carries over the leftover chips. Add throws if next_id is already owned.
                 DataMgr.Ins.UserData.staffIds.Add(next_id + "", curChip - needChip);
                 DataMgr.Ins.UserData.staffIds.Remove(staff["id"].ToString());
+                int oldId = int.Parse(staff["id"].ToString());
+                if (DataMgr.Ins.UserData.mainStaffId == oldId) DataMgr.Ins.UserData.mainStaffId = next_id;
+                if (DataMgr.Ins.UserData.hotelStaffId == oldId) DataMgr.Ins.UserData.hotelStaffId = next_id;
+                if (DataMgr.Ins.UserData.gearStaffId == oldId) DataMgr.Ins.UserData.gearStaffId = next_id;
+                if (DataMgr.Ins.UserData.groundStaffId == oldId) DataMgr.Ins.UserData.groundStaffId = next_id;
                 myStaffList.Remove(int.Parse(staff["id"].ToString()));
                 myStaffList.Add(next_id, TableDataMgr.Ins.staffList[next_id]);
                 BindData(content2, myStaffList, this.template);

@@ -75,17 +75,24 @@ public class MainBuildingTests
     }
 
     [Fact]
-    public void AfterFiveHiresADayItSaysSo()
+    public void AfterFiveHiresADayItSaysSoAlsoAfterAnAdEndedTheWait()
     {
         using var game = OpenMainBuilding("\"tokayRecruitNum\":0,\"lastRecruitTime\":" + DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+        game.Send("click " + Card);
+        Assert.Equal("今日招聘次数用完了", Tip(game));
+        game.Send("click content1/btnReset");
+        game.Send("wait 3");
+        game.Send("click btn_return");
+        game.Send("click img_house/obj_bt");
+        game.Send("click btn_house/btn_sc");
         game.Send("click " + Card);
         Assert.Equal("今日招聘次数用完了", Tip(game));
     }
 
     [Fact]
-    public void APromotionWithEnoughChipsRaisesTheRankAndKeepsTheRest()
+    public void APromotionWithEnoughChipsRaisesTheRankAndKeepsTheRestAndThePost()
     {
-        using var game = OpenMainBuilding("\"staffIds\":{\"1\":7}");
+        using var game = OpenMainBuilding("\"staffIds\":{\"1\":7},\"hotelStaffId\":1");
         game.Send("click tog");
         Assert.Contains("exp \"7/5\"", game.Send("show bg_info"));
         game.Send("click btnPromotion");
@@ -94,6 +101,7 @@ public class MainBuildingTests
         Assert.Contains("已经能独当一面", info);
         Assert.Contains("exp \"2/0\"", info);
         Assert.Equal(2, Count(game.Send("show content2/stars"), " on"));
+        Assert.Contains("2 \"在岗\"", game.Send("show content2/list"));
         game.Send("click btnPromotion");
         Assert.Equal("已升到最高级", Tip(game));
     }
@@ -133,21 +141,28 @@ public class MainBuildingTests
     }
 
     [Fact]
-    public void AStaffMemberPutInChargeShowsInTheBuildingsPopup()
+    public void AStaffMemberPutInChargeShowsInTheBuildingsPopupAndNoOtherPlaceMayHaveThem()
     {
-        // 小梅 runs the main building, so only 阿福 may run the restaurant.
-        using var game = new GameProcess(Save.PastTutorial("\"staffIds\":{\"1\":0,\"3\":0},\"mainStaffId\":3"));
+        using var game = new GameProcess(Save.PastTutorial("\"staffIds\":{\"1\":0,\"3\":0}"));
         game.Send("wait 10");
         game.Send("click img_eat_shop/obj_bt");
         game.Send("click btn_eat_shop/btn_sj");
         Assert.Contains("tip \"点击+号安排员工管理", game.Send("show staff_box"));
         game.Send("click btnAdd");
-        string list = game.Send("show POPStaff(Clone)/Win/list");
-        Assert.Equal(1, Count(list, "item(Clone)"));
-        Assert.Contains("<staff_1>", list);
         game.Send("click POPUP_1/POPStaff(Clone)/Win/list/mak/content/item(Clone)");
         game.Send("click btnSel");
         Assert.Contains("name \"角色：阿福\"", game.Send("show staff_box"));
         Assert.DoesNotContain("POPStaff", game.Send("show POPUP_1"));
+        // At the tackle shop only 小梅 is offered, and 任命 with nobody chosen puts nobody in charge.
+        game.Send("click btnColse");
+        game.Send("click img_yuju_shop/obj_bt");
+        game.Send("click btn_yuju_shop/btn_sj");
+        game.Send("click btnAdd");
+        string list = game.Send("show POPStaff(Clone)/Win/list");
+        Assert.Equal(1, Count(list, "item(Clone)"));
+        Assert.Contains("<staff_3>", list);
+        game.Send("click btnSel");
+        game.Send("click POPStaff(Clone)/Win/btnColse");
+        Assert.Contains("tip \"点击+号安排员工管理", game.Send("show staff_box"));
     }
 }
