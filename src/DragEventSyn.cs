@@ -12,9 +12,8 @@ public class DragEventSyn : MonoBehaviour, IEndDragHandler, IBeginDragHandler, I
     {
         if (parentScrollRect == null)
         {
-            // Searches from this object upward, so a ScrollRect on this same object would be found
-            // first.
-            parentScrollRect = GetComponentInParent<ScrollRect>();
+            // Searches from the parent upward, so a ScrollRect on this same object is passed over.
+            parentScrollRect = transform.parent.GetComponentInParent<ScrollRect>();
         }
     }
 

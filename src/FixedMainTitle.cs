@@ -57,7 +57,8 @@ public class FixedMainTitle : UIBase
     public override void OnEnter()
     {
         base.OnEnter();
-        // Subscribes on each entry. Other panels send "UpdateMsg" after spending currency.
+        // Subscribes on each entry, once. Other panels send "UpdateMsg" after spending currency.
+        EventMgr.Instance.Remove("UpdateMsg", UpdateMsg);
         EventMgr.Instance.Add("UpdateMsg", UpdateMsg);
         popw.gameObject.SetActive(false);
         UpdataFishCount();

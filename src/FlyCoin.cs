@@ -78,9 +78,9 @@ public class FlyCoin : MonoBehaviour
             for (int i = 0; i < objCoinFlyList.Count; i++)
             {
                 GameObject obj = objCoinFlyList[i];
-                // Each coin moves straight along the start-to-end direction; one that passes the
-                // target without coming within 0.2 of it never gets removed.
-                obj.transform.position += xiangliang * 20 * Time.deltaTime;
+                // Each coin moves straight along the start-to-end direction; its last step stops on
+                // the target, so every coin arrives whatever the frame time.
+                obj.transform.position += xiangliang * Mathf.Min(20 * Time.deltaTime, Tools.CalDistance(obj.transform.position, endPos));
 
                 if (Tools.CalDistance(obj.transform.position, endPos) <= 0.2)
                 {
@@ -100,9 +100,9 @@ public class FlyCoin : MonoBehaviour
                 coinNum.GetComponent<CanvasGroup>().alpha = 0;
             }
 
-            // Cleanup, the callback and timer removal happen only once every spawned coin has
-            // arrived.
-            if (objCoinFlyList.Count == 0)
+            // Cleanup, the callback and timer removal happen only once all five coins have spawned
+            // and arrived.
+            if (createCount == 5 && objCoinFlyList.Count == 0)
             {
                 Destroy(flyTsfClone.gameObject);
                 Destroy(coinNum.gameObject);

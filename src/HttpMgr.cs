@@ -425,7 +425,7 @@ public class HttpMgr
     //绑定支付宝账号
     public void PostBindAlipay(string identity, string name)
     {
-        string str = string.Format("?identity={0}&name={1}", identity, name);
+        string str = string.Format("?identity={0}&name={1}", Uri.EscapeDataString(identity), Uri.EscapeDataString(name));
         main.StartCoroutine(IPost(str, "open/foreign/ali/bind", GameEventType.BindAlipay));
     }
     //查询红包兑吧历史记录
@@ -795,7 +795,7 @@ public class HttpMgr
         DownloadHandlerTexture texD1 = new DownloadHandlerTexture(true);
         wr.downloadHandler = texD1;
         yield return wr.SendWebRequest();
-        if (!wr.isNetworkError)
+        if (!wr.isNetworkError && !wr.isHttpError)
         {
             Texture2D t = texD1.texture;
 
@@ -803,6 +803,7 @@ public class HttpMgr
 
             action?.Invoke(sprite);
         }
+        wr.Dispose();
     }
 
     public void LoadImg(string url, string eventName, object obj = null)
@@ -816,7 +817,7 @@ public class HttpMgr
         DownloadHandlerTexture texD1 = new DownloadHandlerTexture(true);
         wr.downloadHandler = texD1;
         yield return wr.SendWebRequest();
-        if (!wr.isNetworkError)
+        if (!wr.isNetworkError && !wr.isHttpError)
         {
             Texture2D t = texD1.texture;
 
@@ -827,5 +828,6 @@ public class HttpMgr
             else
                 EventMgr.Instance.Send(eventName, sprite, obj);
         }
+        wr.Dispose();
     }
 }

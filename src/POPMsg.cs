@@ -135,14 +135,15 @@ public class POPMsg : UIBase
                 }
                 btn2_1_name.text = btn_name_left;
                 btn2_2_name.text = btn_name_right;
-                // The right button runs its action before closing. OnExit still fires the pending
-                // closeAction, which is action_left, unless isNotClose keeps the dialog open.
+                // The right button runs its action before closing; closeAction is cleared first so
+                // that OnExit does not run action_left as well.
                 btn2_2.onClick.AddListener(() => {
+                    closeAction = null;
                     action_right?.Invoke();
                     CloseUI();
                 });
-                // Closing by any route other than the right-button handler's cleanup, such as the
-                // mask, runs action_left through OnExit. This is set even when action_left is
+                // Closing by any route other than the two buttons, such as the mask, runs
+                // action_left through OnExit. This is set even when action_left is
                 // null.
                 closeAction = action_left;
                 break;

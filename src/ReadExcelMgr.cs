@@ -47,7 +47,7 @@ public class ReadExcelMgr
                         }
                         else if (typeName.Equals("float"))
                         {
-                            float m = float.Parse(value);
+                            float m = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
                             dics.Add(keyName, m);
                         }
                         else if (typeName.Equals("arr"))

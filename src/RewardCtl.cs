@@ -77,12 +77,13 @@ public class RewardCtl
     }
 
     /// <summary>
-    /// Drops the reference without calling Dispose.
+    /// Disposes of the loaded ad and drops the reference.
     /// </summary>
     public void DisposeAds()
     {
         if (rewardAd != null)
         {
+            rewardAd.Dispose();
             rewardAd = null;
         }
     }
@@ -106,7 +107,11 @@ public sealed class RewardListener : IRewardVideoAdListener
         // Attaches the interaction listener before storing the ad, so close and reward events are
         // routed to this controller.
         ad.SetRewardAdInteractionListener(new RewardAdInteractionListener(this.example));
-        
+        // An ad from an earlier load still in flight is disposed of before it is replaced.
+        if (example.rewardAd != null)
+        {
+            example.rewardAd.Dispose();
+        }
         example.rewardAd = ad;
     }
 

@@ -41,7 +41,9 @@ public class Timer
                 }
                 else
                 {
+                    // The next timer moves into this index, so the loop looks at it again.
                     Remove(key);
+                    i--;
                 }
             }
             else

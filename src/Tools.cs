@@ -57,7 +57,7 @@ public class Tools
     /// </summary>
     public static Vector2 GetVerticalDir(Vector2 dir)
     {
-        return new Vector2(-dir.y / dir.x, 1).normalized;
+        return new Vector2(-dir.y, dir.x).normalized;
     }
     public static float CalDistance(Vector2 pos1, Vector2 pos2)
     {
@@ -99,9 +99,9 @@ public class Tools
         Regex rx3 = new Regex(@"^(134[012345678]\d{7}|1[34578][012356789]\d{8})$");
 
         if (rx1.IsMatch(phone) || rx2.IsMatch(phone) || rx3.IsMatch(phone))
-            return false;
-        else
             return true;
+        else
+            return false;
     }
 
     public static string GetValue(string str, string s, string e)

@@ -95,7 +95,7 @@ public class TreasureMap
 
     public string CreatPostInfo(string info_1, string info_2)
     {
-        System.TimeSpan cha = System.DateTime.Now - new System.DateTime(1970, 1, 1, 0, 0, 0, 0);
+        System.TimeSpan cha = System.DateTime.UtcNow - new System.DateTime(1970, 1, 1, 0, 0, 0, 0);
         data.t = (int)System.Convert.ToInt64(cha.TotalSeconds);
         return
         string.Format("[{0},[{{\"type\":\"{1}\",\"data\":{2}}}]]", JsonUtility.ToJson(data), info_1, info_2);

@@ -50,7 +50,8 @@ public class UIClode : MonoBehaviour
         // open false means the closing pass: fade in, and the panels move from lp/rp to x 0 over
         // 0.8 s.
         open = false;
-        CallClode(call);
+        // The closing pass reopens only from a callback, so a missing one becomes an empty one.
+        CallClode(call ?? (() => { }));
     }
 
     bool open;

@@ -243,6 +243,8 @@ public class UIMgr
             list_PopUI[list_PopUI.Count - 1].OnExit();
         }
 
+        // A popup opened again while in the list moves to the top instead of standing there twice.
+        list_PopUI.Remove(panel);
         panel.OnEnter();
         list_PopUI.Add(panel);
     }

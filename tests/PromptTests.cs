@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>The prompt and the floating text: nothing in the game opens them yet, so the test opens them through UIMgr.</summary>
+/// <summary>The prompt and the floating text: nothing in the game opens them yet, so the test opens them through UIMgr; and a tip shown twice.</summary>
 [Collection("in-process")]
 public class PromptTests
 {
@@ -15,7 +15,7 @@ public class PromptTests
     }
 
     [Fact]
-    public void PromptAndFloatingTextFadeMoveAndCloseThemselves()
+    public void PromptAndFloatingTextFadeMoveAndCloseThemselvesAndATipShownTwiceClosesOnce()
     {
         var canvas = new GameObject("Canvas");
         foreach (var layer in new[] { "WINDOW", "FIXED", "POPUP_1", "POPUP_2" }) new GameObject(layer).transform.SetParent(canvas.transform, false);
@@ -35,6 +35,13 @@ public class PromptTests
             Run(2.5f);
             Assert.False(floating.IsShow);
             Assert.Equal(300, floating.transform.Find("floating").localPosition.y, 1);
+
+            // A second tip while the first is open takes its place: one close closes it.
+            UIMgr.Ins.Tips("一");
+            UIMgr.Ins.Tips("二");
+            var tip = GameObject.Find("Canvas/POPUP_2/POPTips(Clone)").GetComponent<POPMsg>();
+            UIMgr.Ins.CloseUI();
+            Assert.False(tip.IsShow);
         }
         finally
         {
