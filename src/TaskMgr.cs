@@ -182,10 +182,9 @@ public class TaskMgr
             }
             else
             {//无任务
-                // With no next task, the shared object is renamed to id 0 in place. This is the
-                // same instance held in taskList, so that entry is saved under id 0 afterwards.
-                curTask.taskId = 0;
-                curTask.count = 0;
+                // With no next task, curTask becomes a new empty task with id 0; the rewarded task
+                // stays in taskList under its own id, with its state and finish count.
+                curTask = new Task();
                 curTask.status = TaskStatus.REWARD;
             }
             

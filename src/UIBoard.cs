@@ -640,9 +640,13 @@ public class UIBoard : UIBase
         // Whole minutes since stepTime was last stamped, truncated; e.g. 150 seconds away gives 2
         // minutes, so 2 stamina. The long difference is cast to int before dividing.
         var difference = (int)(nowTime - beTime) / 60;//多少分钟
-        DataMgr.Ins.UserData.stepNumber += difference;
-        // Offline refill is capped at 25, the same ceiling the per-minute refill keeps.
-        DataMgr.Ins.UserData.stepNumber = DataMgr.Ins.UserData.stepNumber >= 25 ? 25 : DataMgr.Ins.UserData.stepNumber;
+        // Offline refill is capped at 25, the same ceiling the per-minute refill keeps; stamina
+        // above 25 from the video is kept.
+        if (DataMgr.Ins.UserData.stepNumber < 25)
+        {
+            DataMgr.Ins.UserData.stepNumber += difference;
+            DataMgr.Ins.UserData.stepNumber = DataMgr.Ins.UserData.stepNumber >= 25 ? 25 : DataMgr.Ins.UserData.stepNumber;
+        }
         while (true)
         {
             if (DataMgr.Ins.UserData.stepNumber < 25)

@@ -105,6 +105,7 @@ public class UIKitchen : UIBase
             {
                 isShowCook = true;
                 RefreshUserCookFoodList(canCookFishIdFoodIdMap);
+                RefreshUserFish();
             }
             else
             {
@@ -198,8 +199,9 @@ public class UIKitchen : UIBase
             DataMgr.Ins.UserData.addUserCoin(CoinType.ShengWang, -unlockCookFood2ShengWang);
             EventMgr.Instance.Send("UpdateMsg");
             DataMgr.Ins.UserData.setCookLockStatus(2, true);
+            transformContent1CookFood.Find("food2").GetComponent<Button>().onClick.RemoveListener(unlockCookFood);
             // With fewer than three rolled recipes there is nothing to reveal. The slot stays
-            // unlocked and shows the next roll.
+            // unlocked, no longer buys itself, and shows the next roll.
             if(canCookFoodIdList.Count > 2)
             {
                 Dictionary<string, object> foodData = TableDataMgr.Ins.getFoodConfig(canCookFoodIdList[2]);

@@ -18,7 +18,7 @@ public class GearAndGroundTests
     }
 
     /// <summary>The UserData the game saved on quitting.</summary>
-    static JsonNode Saved(GameProcess game)
+    internal static JsonNode Saved(GameProcess game)
     {
         game.Send("quit");
         Assert.True(game.Ended());

@@ -150,6 +150,17 @@ public class KitchenTests
     }
 
     [Fact]
+    public void WithTwoRecipesRolledTheThirdSlotIsStillBoughtOnce()
+    {
+        using var game = Kitchen("\"prestige\":2500,\"userFishMap\":{\"1\":\"3\",\"2\":\"2\"},\"userUnlockFoodList\":[1,2]");
+        game.Send("click btns/food2");
+        game.Send("click POPTips(Clone)/btn_close");
+        game.Send("click btns/food2");
+        game.Send("click btn_return");
+        Assert.Contains("num \"1,500\"", game.Send("show info/yb"));
+    }
+
+    [Fact]
     public void ARecipeIsUnlockedWithPointsWonOnTheBoard()
     {
         using var game = Board("\"gameScores\":[7,5,0,0,0]");

@@ -40,6 +40,19 @@ public class TaskAndAchTests
     }
 
     [Fact]
+    public void ClaimingTheLastTaskShowsAllDoneAndSavesItUnderItsOwnId()
+    {
+        using var game = new GameProcess(Save.PastTutorial("\"taskData\":{\"4\":\"1|2|0\",\"5\":\"3|1|0\"},\"curTaskId\":5,\"taskRefreshDate\":\"" + Today + "\""));
+        game.Send("wait 10");
+        game.Send("click task/bg");
+        game.Send("click task/bt_zjlq");
+        Assert.Contains("quanbuwancheng", game.Send("show UITaskAndAch(Clone)/task"));
+        var tasks = GearAndGroundTests.Saved(game)["taskData"];
+        Assert.Equal("3|2|1", (string)tasks["5"]);
+        Assert.Null(tasks["0"]);
+    }
+
+    [Fact]
     public void TheDoubleClaimPaysTwiceAfterTheAd()
     {
         using var game = TaskDone();
