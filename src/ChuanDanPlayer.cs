@@ -175,7 +175,7 @@ public class ChuanDanPlayer
             walkPath = newWalkPath;
             targetNode = walkPath[0];
             targetNodeIndex = 0;
-            CheckReverseScale(playerTransform.localPosition,startNode.pos);
+            CheckReverseScale(transform.localPosition,startNode.pos);
         }
         isLeave = true;
 

@@ -82,7 +82,7 @@ public class PathManager
                 walkNodeList.Add(node);
                 break;
             case NodeType.HOUSE:
-                hotelDoor = node;
+                houseDoor = node;
                 break;
             case NodeType.HOTEL:
                 hotelDoor = node;
@@ -178,7 +178,7 @@ public class PathManager
         switch (type)
         {
             case NodeType.HOUSE:
-                pathNode = hotelDoor;
+                pathNode = houseDoor;
                 break;
             case NodeType.HOTEL:
                 pathNode = hotelDoor;

@@ -910,8 +910,8 @@ public class Player
 
 
         clickTimes++;
-        // Six taps are needed to reel in. The route home starts at index 1 because index 0 is the
-        // seat the visitor is sitting on.
+        // Six taps are needed to reel in. The route home starts at index 0, the seat the visitor is
+        // sitting on and still its target, so Move steps on to index 1 from there.
         if (clickTimes > 5)
         {
             demandStatus = PlayerDemandStatus.COMPLETE;
@@ -919,7 +919,7 @@ public class Player
             clickTimes = 0;
             PathNode birthNode = PathManager.Ins.GetPathNode(NodeType.BIRTH);
             walkPath = PathManager.Ins.GetOnePath(targetNode.id, birthNode.id);
-            targetNodeIndex = 1;
+            targetNodeIndex = 0;
 
             PlayerManeger.Ins.addJianzhuJinbi(yuchangJinBiNodeId, getJianZhuDropCoin(yuchangJinBiNodeId));
 

@@ -158,7 +158,7 @@ public class QiGaiPlayer
             // the graph before following the path home.
             targetNode = walkPath[0];
             targetNodeIndex = 0;
-            CheckReverseScale(playerTransform.localPosition, newStartNode.pos);
+            CheckReverseScale(transform.localPosition, newStartNode.pos);
         }
         isLeave = true;
         bUpdateTip = true;

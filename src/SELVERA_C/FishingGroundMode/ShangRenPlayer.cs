@@ -209,7 +209,7 @@ namespace SELVERA_C.FishingGroundMode
                 // target.
                 targetNode = walkPath[0];
                 targetNodeIndex = 0;
-                CheckReverseScale(playerTransform.localPosition, newStartNode.pos);
+                CheckReverseScale(transform.localPosition, newStartNode.pos);
             }
             isLeave = true;
             bUpdateTip = true;
@@ -231,6 +231,7 @@ namespace SELVERA_C.FishingGroundMode
                 // 1.
                 targetNode = walkPath[1];
                 targetNodeIndex = 1;
+                CheckReverseScale(startNode.pos, targetNode.pos);
             }
         }
 
