@@ -147,7 +147,10 @@ public class RookiePanel : MonoBehaviour
                                     {
                                         PlayNext();
                                     }
-                                    
+                                    if (index == 4)
+                                    {
+                                        canClick = true;
+                                    }
                                 });
                             });                   
                         });                      

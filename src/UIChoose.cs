@@ -144,8 +144,9 @@ public class UIChoose : UIBase
                     locak2.SetActive(true);
                     info.SetActive(true);
                     itemList[i].transform.Find("Info/lv").GetComponent<Text>().text = tableData[int.Parse(itemList[i].name)]["unlock"].ToString();
-                    // This loops forever to hint that the lock can be tapped. It is not killed
-                    // here.
+                    // This loops forever to hint that the lock can be tapped; the loop of an
+                    // earlier refresh is killed first, so only one runs.
+                    locak1.transform.DOKill();
                     locak1.transform.DOPunchScale(Vector3.one * 0.25f, 1, 1, 1f).SetLoops(-1, LoopType.Incremental);
                     var obj = itemList[i];
                     locak2.GetComponent<Button>().onClick.RemoveAllListeners();
@@ -155,12 +156,13 @@ public class UIChoose : UIBase
                         {
                             clock.GetComponent<Image>().DOColor(Color.clear, 0.3f).SetLoops(3);
                             Transform lockTrans = clock.transform.Find("locak1");
+                            lockTrans.DOKill();
                             lockTrans.DOPunchRotation(Vector3.forward * 30, 1.5f, 4, 1).SetEase(Ease.Linear);
                             lockTrans.DOScale(Vector3.one * 1.5f, 1.5f).OnComplete(() =>
                             {
                                 clock.transform.parent.DOScale(Vector3.one * 1.3f, 0.3f).OnComplete(() =>
                                 {
-                                    clock.transform.DOScale(Vector3.one, 0.2f);
+                                    clock.transform.parent.DOScale(Vector3.one, 0.2f);
                                     clock.SetActive(false);
                                     // The ground is marked unlocked only after the animation ends.
                                     // RefView then rebinds the card as playable.

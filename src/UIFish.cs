@@ -687,10 +687,9 @@ public class UIFish : UIBase
         {
             Transform tempFish = fishList[i];
             tempDis = Tools.CalDistance(tempFish.localPosition, piaoBox.transform.localPosition);
-            // attract_powre plus hookInfo.attract counts the base value twice, because RefScene
-            // already adds it into hookInfo.attract. For example, base 450 and bait 50 gives a
-            // radius of 950.
-            if (tempDis < attract_powre+hookInfo.attract)
+            // RefScene already adds the base attract_powre into hookInfo.attract. For example, base
+            // 450 and bait 50 gives a radius of 500.
+            if (tempDis < hookInfo.attract)
             {
                 Timer.Remove(tempFish.name);
                 if (tempDis < curMinDis)
@@ -761,7 +760,7 @@ public class UIFish : UIBase
                         }
                         if (sAngle > 180)
                         {
-                            sAngle = 360 - sAngle;
+                            sAngle -= 360;
                         }
                         if (sAngle > difAngle)
                         {

@@ -128,7 +128,7 @@ public class FishingTests
         game.Send("click itemBag/list/1");
         string page = game.Send("show FishHandBook(Clone)");
         Assert.Contains("Title \"鲤鱼\"", page);
-        Assert.Contains("河里常见的鱼", page);
+        Assert.Matches("info\\s+Text \"河里常见的鱼", page);
         Assert.Matches("声望\"\\s+value \"\\+10\"", page);
         Assert.DoesNotContain("放入渔场", page);
         game.Send("click FishHandBook(Clone)/close");

@@ -60,6 +60,8 @@ namespace DG.Tweening
             return t;
         }
 
+        internal static int Kill(UnityEngine.Object target) => tweens.RemoveAll(t => t.target == target);
+
         static float Eased(Ease e, float t) => e == Ease.Linear ? t : 1 - (1 - t) * (1 - t);
 
         /// <summary>Advances every tween by dt; a tween whose target is destroyed is dropped.</summary>
@@ -115,6 +117,9 @@ namespace DG.Tweening
 
         static Tweener To(UnityEngine.Object target, Func<float[]> get, Action<float[]> set, float[] end, float duration) =>
             DOTween.Add(new Tweener { target = target, get = get, set = set, end = end, duration = duration });
+
+        /// <summary>Stops the target's tweens where they stand.</summary>
+        public static int DOKill(this Component t) => DOTween.Kill(t);
 
         public static Tweener DOMove(this Transform t, Vector3 end, float duration) =>
             To(t, () => V(t.position), v => t.position = V(v), V(end), duration);

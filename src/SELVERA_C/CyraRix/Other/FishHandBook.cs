@@ -40,10 +40,10 @@ namespace SELVERA_C.CyraRix.Other
 
         FisheryType m_type;
         /// <summary>
-        /// The setter only refreshes visuals; m_type itself is never assigned, so the getter
-        /// returns its default.
+        /// The setter stores the state and refreshes the visuals.
         /// </summary>
         public FisheryType m_Type { get { return m_type; } set {
+                m_type = value;
                 icon_no.SetActive(value == FisheryType.NotIncluded);
                 icon_yes.SetActive(value == FisheryType.Include);
                 put.gameObject.SetActive(value == FisheryType.NotIncluded && !look2);
@@ -90,7 +90,7 @@ namespace SELVERA_C.CyraRix.Other
         public void RefView()
         {
             title.text = TableDataMgr.Ins.fishList[id]["name"].ToString();
-            explain.text = TableDataMgr.Ins.fishList[id]["name"].ToString();
+            explain.text = TableDataMgr.Ins.fishList[id]["des"].ToString();
             water.text = TableDataMgr.Ins.fishList[id]["des"].ToString();
             Icon.sprite = Resources.Load<Sprite>("Res/" + TableDataMgr.Ins.fishList[id]["img"].ToString());
             valu1.text = "+" + TableDataMgr.Ins.fishList[id]["popularity"].ToString();

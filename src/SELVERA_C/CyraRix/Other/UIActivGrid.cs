@@ -40,6 +40,7 @@ namespace SELVERA_C.CyraRix.Other
 
             set
             {
+                m_type = value;
                 btn_jihuo.gameObject.SetActive(value == ActiveState.Close);
                 clock.gameObject.SetActive(value == ActiveState.Clock);
                 btn_onWay.SetActive(value == ActiveState.Open);
