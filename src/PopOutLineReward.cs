@@ -27,8 +27,8 @@ public class PopOutLineReward : UIBase
 
 
     /// <summary>
-    /// The value is stored as a long, but it is cast to int when paid out. Amounts above
-    /// int.MaxValue overflow.
+    /// The value is stored as a long. The payout is capped at what the int coin balance can still
+    /// hold.
     /// </summary>
     public void InitCoin(long rewardNum)
     {
@@ -37,8 +37,9 @@ public class PopOutLineReward : UIBase
     }
     private void OnGetReward()
     {
-        FlyCoin.Ins.flyCoin(flyCoinBeginPos, (int)coinNum, null); 
-        DataMgr.Ins.UserData.addUserCoin(CoinType.JinBi, (int)coinNum);
+        int pay = (int)System.Math.Min(coinNum, (long)int.MaxValue - System.Math.Max(DataMgr.Ins.UserData.coin, 0));
+        FlyCoin.Ins.flyCoin(flyCoinBeginPos, pay, null); 
+        DataMgr.Ins.UserData.addUserCoin(CoinType.JinBi, pay);
         EventMgr.Instance.Send("UpdateMsg", null);
         UIMgr.Ins.CloseUI();
     }

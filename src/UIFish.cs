@@ -1488,8 +1488,8 @@ public class UIFish : UIBase
         AllSwimming();
     }
     /// <summary>
-    /// Forces state 4 so OnClickStart clears the bite, fish and bar, then removes the bar and cast
-    /// timers. The charge loop started by that call is left running.
+    /// Forces state 4 so OnClickStart clears the bite, fish and bar, then removes the bar, cast
+    /// and charge timers. RefScene starts the charge loop again on the next OnEnter.
     /// </summary>
     public override void OnExit()
     {
@@ -1501,6 +1501,7 @@ public class UIFish : UIBase
         Timer.Remove("Xuli");
         Timer.Remove("panganDelay");
         Timer.Remove("paogan");
+        Timer.Remove("energy");
     }
 
     /// <summary>
