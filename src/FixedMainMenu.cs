@@ -23,8 +23,8 @@ public class FixedMainMenu : UIBase
         }
         
         UIMgr.Ins.OpenUI((UIForm)System.Enum.Parse(typeof(UIForm), i.ToString()));
-        // Form 16 also reports a "go fish" analytics point.
-        if (i == 16)
+        // UIChoose also reports a "go fish" analytics point.
+        if (i == (int)UIForm.UIChoose)
         {
             TreasureMap.Ins.SetPoint("go fish", "{}");
         }
