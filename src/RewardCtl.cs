@@ -20,9 +20,7 @@ public class RewardCtl
             rewardAd.Dispose();
             rewardAd = null;
         }
-        string idStr = "";
-        idStr = id.ToString();
-        AdSlot adSlot = new AdSlot.Builder().SetCodeId(idStr).SetSupportDeepLink(true).
+        AdSlot adSlot = new AdSlot.Builder().SetCodeId(id.ToString()).SetSupportDeepLink(true).
             SetImageAcceptedSize(1080, 1920).SetUserID(nameId).SetOrientation(ori).Build();
 
         // The result arrives later through RewardListener. OnError does nothing, so a failed load
@@ -57,9 +55,7 @@ public class RewardCtl
             rewardAd.Dispose();
             rewardAd = null;
         }
-        string idStr = "";
-        idStr = id.ToString();
-        AdSlot adSlot = new AdSlot.Builder().SetCodeId(idStr).SetSupportDeepLink(true).
+        AdSlot adSlot = new AdSlot.Builder().SetCodeId(id.ToString()).SetSupportDeepLink(true).
             SetImageAcceptedSize(1080, 1920).SetUserID(nameId).SetOrientation(AdOrientation.Vertical).Build();
         CSJMgrAndroid.ins.AdNative.LoadRewardVideoAd(adSlot, new RewardListener(this));
     }
@@ -91,11 +87,11 @@ public class RewardCtl
 
 public sealed class RewardListener : IRewardVideoAdListener
 {
-    private RewardCtl example;
+    private RewardCtl rewardCtl;
 
-    public RewardListener(RewardCtl example)
+    public RewardListener(RewardCtl rewardCtl)
     {
-        this.example = example;
+        this.rewardCtl = rewardCtl;
     }
 
     public void OnError(int code, string message)
@@ -106,13 +102,13 @@ public sealed class RewardListener : IRewardVideoAdListener
     {
         // Attaches the interaction listener before storing the ad, so close and reward events are
         // routed to this controller.
-        ad.SetRewardAdInteractionListener(new RewardAdInteractionListener(this.example));
+        ad.SetRewardAdInteractionListener(new RewardAdInteractionListener(this.rewardCtl));
         // An ad from an earlier load still in flight is disposed of before it is replaced.
-        if (example.rewardAd != null)
+        if (rewardCtl.rewardAd != null)
         {
-            example.rewardAd.Dispose();
+            rewardCtl.rewardAd.Dispose();
         }
-        example.rewardAd = ad;
+        rewardCtl.rewardAd = ad;
     }
 
     public void OnExpressRewardVideoAdLoad(ExpressRewardVideoAd ad)
@@ -126,11 +122,11 @@ public sealed class RewardListener : IRewardVideoAdListener
 
     private sealed class RewardAdInteractionListener : IRewardAdInteractionListener
     {
-        private RewardCtl example;
+        private RewardCtl rewardCtl;
 
-        public RewardAdInteractionListener(RewardCtl example)
+        public RewardAdInteractionListener(RewardCtl rewardCtl)
         {
-            this.example = example;
+            this.rewardCtl = rewardCtl;
         }
 
         public void OnAdShow()
@@ -147,10 +143,10 @@ public sealed class RewardListener : IRewardVideoAdListener
         /// </summary>
         public void OnAdClose()
         {
-            if (example.rewardAd != null)
+            if (rewardCtl.rewardAd != null)
             {
-                example.rewardAd.Dispose();
-                example.rewardAd = null;
+                rewardCtl.rewardAd.Dispose();
+                rewardCtl.rewardAd = null;
                 CSJMgrAndroid.ins.isPlaying = false;
                 CSJMgrAndroid.ins.LoadAd(VideoType.Reward);
             }
@@ -179,10 +175,10 @@ public sealed class RewardListener : IRewardVideoAdListener
     // 下载apk的状态
     private sealed class AppDownloadListener : IAppDownloadListener
     {
-        private RewardCtl example;
-        public AppDownloadListener(RewardCtl example)
+        private RewardCtl rewardCtl;
+        public AppDownloadListener(RewardCtl rewardCtl)
         {
-            this.example = example;
+            this.rewardCtl = rewardCtl;
         }
 
         public void OnIdle()
