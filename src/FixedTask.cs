@@ -42,7 +42,7 @@ public class FixedTask : UIBase
     /// <summary>
     /// Makes the "task finished" guide fire only once per instance lifetime.
     /// </summary>
-    bool testb = true;
+    bool showFinishGuide = true;
     public void Start()
     {
 
@@ -90,9 +90,9 @@ public class FixedTask : UIBase
     void RefTask()
     {
         TaskMgr.Task task = TaskMgr.Ins.getCurTask();
-        if (task != null && task.status == TaskMgr.TaskStatus.FINISH && testb )
+        if (task != null && task.status == TaskMgr.TaskStatus.FINISH && showFinishGuide )
         {
-            testb = false;
+            showFinishGuide = false;
             RookieLeader.Ins.ShowMask(rook, 1,delegate()
             {
                 UITaskAndAch.togId = taskAchTog;

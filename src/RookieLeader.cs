@@ -129,15 +129,15 @@ public class RookieLeader : MonoBehaviour
             rookleader.SetActive(false);
             // The data and callback are copied first because the callback may call ShowMask and
             // overwrite rkdata and Call.
-            var tem1 = rkdata;
-            var tem2 = Call;
-            tem2?.Invoke();
+            var stepData = rkdata;
+            var stepCall = Call;
+            stepCall?.Invoke();
             // Continues straight to the next step only when NextItem returns false and the
             // finished step is marked next; the same callback is passed on, so it runs again after
             // each chained step.
-            if (!tem1.NextItem() && tem1.GetLastItem().next)
+            if (!stepData.NextItem() && stepData.GetLastItem().next)
             {
-                ShowMask(tem1, tem1.id, tem2);
+                ShowMask(stepData, stepData.id, stepCall);
             }
            
         }
