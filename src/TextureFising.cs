@@ -2,11 +2,11 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Serializable so Unity can store the ttu sprite list on a component or asset.
+/// Serializable so Unity can store the sprite list on a component or asset.
 /// </summary>
 [System.Serializable]
 public struct TextureFising
 {
-    //ttu.Count 就是这个贴图集的大小
-    public List<Sprite> ttu;
+    //sprites.Count 就是这个贴图集的大小
+    public List<Sprite> sprites;
 }

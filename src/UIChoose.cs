@@ -83,9 +83,9 @@ public class UIChoose : UIBase
 
         for (int i = 0; i < itemList.Count; i++)
         {
-            itemList[i].GetComponent<Image>().sprite = UILogin.texture[i].ttu[3];
+            itemList[i].GetComponent<Image>().sprite = UILogin.texture[i].sprites[3];
             GameObject clock = itemList[i].transform.Find("clock").gameObject;
-            clock.GetComponent<Image>().sprite = UILogin.texture[i].ttu[4];
+            clock.GetComponent<Image>().sprite = UILogin.texture[i].sprites[4];
             GameObject locak2 = itemList[i].transform.Find("clock/locak1/locak2").gameObject;
             GameObject locak1 = itemList[i].transform.Find("clock/locak1").gameObject;
             GameObject info = itemList[i].transform.Find("Info").gameObject;

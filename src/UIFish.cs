@@ -1539,9 +1539,9 @@ public class UIFish : UIBase
         transform.Find("role/phoneTarget").gameObject.SetActive(DataMgr.Ins.UserData.rookie);
 
         // Scene ids start at 1, while texture and clip lists start at 0.
-        img_bg.sprite = UILogin.texture[sceneId - 1].ttu[0];
-        foreground_t.sprite = UILogin.texture[sceneId - 1].ttu[1];
-        foreground_d.sprite = UILogin.texture[sceneId - 1].ttu[2];
+        img_bg.sprite = UILogin.texture[sceneId - 1].sprites[0];
+        foreground_t.sprite = UILogin.texture[sceneId - 1].sprites[1];
+        foreground_d.sprite = UILogin.texture[sceneId - 1].sprites[2];
         audioTool.clip = clipList[sceneId - 1];
         audioTool.audioS.clip = clipList[sceneId - 1];
         audioTool.audioS.Play();

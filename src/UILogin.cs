@@ -61,11 +61,11 @@ public class UILogin : UIBase
             // default() gives a struct with a null list, so the list must be created before adding
             // sprites.
             TextureFising fising = default(TextureFising);
-            fising.ttu = new List<Sprite>();
+            fising.sprites = new List<Sprite>();
             Sprite[] tts = Resources.LoadAll<Sprite>(path + @"/" + (j + 1));
             foreach (var item in tts)
             {
-                fising.ttu.Add(item);
+                fising.sprites.Add(item);
             }
             texture.Add(fising);
         }
