@@ -552,20 +552,20 @@ public class UserData
 
         // Each bonus defaults to 1 when its level has no config. With both missing, the multiplier
         // is 2.
+        float hotelPer = 1;
         float mainPer = 1;
-        float gearPer = 1;
 
         //旅馆收益加成
-        var gear = TableDataMgr.Ins.getHotelConf(DataMgr.Ins.UserData.getHotelLevel());
-        if (gear != null)
+        var hotel = TableDataMgr.Ins.getHotelConf(DataMgr.Ins.UserData.getHotelLevel());
+        if (hotel != null)
         {
-            mainPer = float.Parse(gear["income_per"].ToString());
+            hotelPer = float.Parse(hotel["income_per"].ToString());
         }
         //主楼收益加成
         var main = TableDataMgr.Ins.getMainConf(DataMgr.Ins.UserData.getMainLevel());
         if (main != null)
         {
-            gearPer = float.Parse(main["income_per"].ToString());
+            mainPer = float.Parse(main["income_per"].ToString());
         }
 
         var staff = 1f;
@@ -579,7 +579,7 @@ public class UserData
                 staff += (float.Parse(userStaffConf["para2"].ToString()));
             }
         }
-        resCoin = (int)(resCoin * (mainPer + gearPer) * staff);
+        resCoin = (int)(resCoin * (hotelPer + mainPer) * staff);
 
         return resCoin;
     }
@@ -600,20 +600,20 @@ public class UserData
                 resCoin += int.Parse(userConf["gold_pro_min"].ToString());
             }
         }
-        float mainPer = 1;
         float gearPer = 1;
+        float mainPer = 1;
 
         //器皿收益加成
         var gear = TableDataMgr.Ins.getGearShopConf(DataMgr.Ins.UserData.getGearLevel());
         if (gear != null)
         {
-            mainPer = float.Parse(gear["income_per"].ToString());
+            gearPer = float.Parse(gear["income_per"].ToString());
         }
         //主楼收益加成
         var main = TableDataMgr.Ins.getMainConf(DataMgr.Ins.UserData.getMainLevel());
         if (main != null)
         {
-            gearPer = float.Parse(main["income_per"].ToString());
+            mainPer = float.Parse(main["income_per"].ToString());
         }
 
         var staff = 1f;
@@ -626,7 +626,7 @@ public class UserData
                 staff += (float.Parse(userStaffConf["para2"].ToString()));
             }
         }
-        resCoin = (int)(resCoin * (mainPer + gearPer) * staff);
+        resCoin = (int)(resCoin * (gearPer + mainPer) * staff);
 
         return resCoin;
     }
@@ -648,20 +648,20 @@ public class UserData
             }
         }
 
+        float fisheryPer = 1;
         float mainPer = 1;
-        float gearPer = 1;
 
         //渔场收益加成
         var fishery = TableDataMgr.Ins.getGroundConf(DataMgr.Ins.UserData.getFisheryLevel());
         if (fishery != null)
         {
-            mainPer = float.Parse(fishery["income_per"].ToString());
+            fisheryPer = float.Parse(fishery["income_per"].ToString());
         }
         //主楼收益加成
         var main = TableDataMgr.Ins.getMainConf(DataMgr.Ins.UserData.getMainLevel());
         if (main != null)
         {
-            gearPer = float.Parse(main["income_per"].ToString());
+            mainPer = float.Parse(main["income_per"].ToString());
         }
 
         var staff = 1f;
@@ -675,7 +675,7 @@ public class UserData
             }
         }
 
-        resCoin = (int)(resCoin * (mainPer + gearPer) *staff);
+        resCoin = (int)(resCoin * (fisheryPer + mainPer) *staff);
         return resCoin;
     }
 }
