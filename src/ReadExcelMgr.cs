@@ -7,7 +7,7 @@ public class ReadExcelMgr
     public static void ReadExcel(string name, List<Dictionary<string, object>> tableList)
     {
         TextAsset ta = Resources.Load("table/" + name) as TextAsset;
-        string txt = ta.text.ToString();
+        string txt = ta.text;
         string[] temArray = txt.Split('\n');
         List<string> typeList = new List<string>();
         List<string> keyList = new List<string>();

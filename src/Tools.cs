@@ -38,8 +38,8 @@ public class Tools
     {
         return new Vector2()
         {
-            x = (float)(endPos.x - startPos.x) * (float)Math.Cos(angle / 180 * Math.PI) - (float)(endPos.y - startPos.y) * (float)Math.Sin(angle / 180 * Math.PI) + startPos.x,
-            y = (float)(endPos.y - startPos.y) * (float)Math.Cos(angle / 180 * Math.PI) + (float)(endPos.x - startPos.x) * (float)Math.Sin(angle / 180 * Math.PI) + startPos.y
+            x = (endPos.x - startPos.x) * (float)Math.Cos(angle / 180 * Math.PI) - (endPos.y - startPos.y) * (float)Math.Sin(angle / 180 * Math.PI) + startPos.x,
+            y = (endPos.y - startPos.y) * (float)Math.Cos(angle / 180 * Math.PI) + (endPos.x - startPos.x) * (float)Math.Sin(angle / 180 * Math.PI) + startPos.y
         };
     }
     /// <summary>
@@ -68,7 +68,7 @@ public class Tools
     {
 
         // Ticks are 100 ns, so dividing by 10,000,000 yields whole seconds.
-        return (datetime.ToUniversalTime().Ticks - 621355968000000000) / 10000000; ;
+        return (datetime.ToUniversalTime().Ticks - 621355968000000000) / 10000000;
     }
 
     /// <summary>

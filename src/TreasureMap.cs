@@ -80,7 +80,7 @@ public class TreasureMap
     public async void PostStoreHouseAsync(string str,string str2,int isnew = 0)
     {
         data.is_new = isnew;
-        StringContent stringContent = new StringContent(CreatPostInfo(str, str2), System.Text.Encoding.UTF8, "application/json"); ;
+        StringContent stringContent = new StringContent(CreatPostInfo(str, str2), System.Text.Encoding.UTF8, "application/json");
 
         using (System.Net.Http.HttpClient httpClient = new System.Net.Http.HttpClient())
         {

@@ -82,16 +82,16 @@ public class UIMgr
     {
         string filePath = "table/UIForm";
         TextAsset textAsset = (TextAsset)Resources.Load(filePath);
-        string str = textAsset.text.ToString();
+        string str = textAsset.text;
         string[] strArray = str.Split('|');
 
         for (int i = 0; i < strArray.Length; i++)
         {
             string[] tArray = strArray[i].Split(',');
-            UIForm uiForm = (UIForm)System.Enum.Parse(typeof(UIForm), tArray[0].ToString());
-            string str_path = "Prefab/" + tArray[0].ToString();
-            UIType uiType_ = (UIType)System.Enum.Parse(typeof(UIType), tArray[1].ToString());
-            FixedType fixedType_ = (FixedType)System.Enum.Parse(typeof(FixedType), tArray[2].ToString());
+            UIForm uiForm = (UIForm)System.Enum.Parse(typeof(UIForm), tArray[0]);
+            string str_path = "Prefab/" + tArray[0];
+            UIType uiType_ = (UIType)System.Enum.Parse(typeof(UIType), tArray[1]);
+            FixedType fixedType_ = (FixedType)System.Enum.Parse(typeof(FixedType), tArray[2]);
             UIFormClass UIFormClass_ = new UIFormClass
             {
                 Path = str_path,
