@@ -204,7 +204,7 @@ public class KitchenTests
     }
 }
 
-/// <summary>The rules the kitchen's jobs rest on: too few points, stamina's refill and its video.</summary>
+/// <summary>The rules the kitchen rests on: too few points, stamina's refill and its video.</summary>
 public class KitchenRulesTests
 {
     const string Card = "WINDOW/UIKitchen(Clone)/content2/food_list/mask/itemGroup/item(Clone)";

@@ -8,7 +8,7 @@ using Xunit;
 // process share its statics and go one at a time in the "in-process" collection.
 [assembly: CollectionBehavior(MaxParallelThreads = 16)]
 
-/// <summary>The rules that every job rests on: reading tables and the game's timers.</summary>
+/// <summary>The rules the game rests on: reading tables and the game's timers.</summary>
 [Collection("in-process")]
 public class RulesTests
 {
