@@ -181,7 +181,7 @@ public class UIBoard : UIBase
         zha.text = gameScores[3].ToString();
         zheng.text = gameScores[4].ToString();
         call = true;
-        UpdataFishCount();
+        UpdateStepCount();
     }
 
     /// <summary>
@@ -225,13 +225,13 @@ public class UIBoard : UIBase
     /// </summary>
     public void RefactoringGrid()
     {
-        foreach (var VARIABLE in gridList)
+        foreach (var rowGrids in gridList)
         {
-            foreach (ThreeDiabetesGrid VARIABLE1 in VARIABLE)
+            foreach (ThreeDiabetesGrid threeGrid in rowGrids)
             {
                 // Every item is re-rolled before any match check runs, so no check sees a
                 // half-reshuffled board.
-                VARIABLE1.Item.Init();
+                threeGrid.Item.Init();
             }
         }
 
@@ -277,11 +277,11 @@ public class UIBoard : UIBase
     {
         
         //起始交换格子
-        var v3 = from.Item.transform.position;
+        var fromPos = from.Item.transform.position;
         //移动交换格子
-        var v33 = to.Item.transform.position;
-        from.Item.transform.DOMove(v33, 0.25f);
-        to.Item.transform.DOMove(v3, 0.25f).OnComplete(() => {
+        var toPos = to.Item.transform.position;
+        from.Item.transform.DOMove(toPos, 0.25f);
+        to.Item.transform.DOMove(fromPos, 0.25f).OnComplete(() => {
             if (res)
             {
                 
@@ -289,12 +289,12 @@ public class UIBoard : UIBase
                 //数据移动 
                 SwapData(from, to);
                 //点中格子
-                var b = DetectionGround(from);
+                var fromMatched = DetectionGround(from);
                 // Both ends are checked because either moved item can complete a line. If the
                 // first check already cleared and refilled the board, the second runs on the
                 // refilled board.
-                var b1 = DetectionGround(to);
-                if (b || b1)
+                var toMatched = DetectionGround(to);
+                if (fromMatched || toMatched)
                 {
                     // Stamina is spent only when the swap clears something; a rejected swap costs
                     // nothing.
@@ -327,9 +327,9 @@ public class UIBoard : UIBase
     /// <param name="to">目标格子</param>
     public void SwapData(ThreeDiabetesGrid from, ThreeDiabetesGrid to)
     {
-        var fT = from.Item;
+        var fromItem = from.Item;
         from.Item = to.Item;
-        to.Item = fT;
+        to.Item = fromItem;
         from.Item.transform.SetParent(from.transform);
         to.Item.transform.SetParent(to.transform);
     }
@@ -608,19 +608,19 @@ public class UIBoard : UIBase
     /// </summary>
     public void ColumnLine()
     {
-        bool isNap = false;
+        bool isFull = false;
         // Repeats whole-board passes until no cell is empty; this ends only if CallOutNotNull
         // eventually fills every empty cell.
-        while (!isNap)
+        while (!isFull)
         {
-            isNap = true;
+            isFull = true;
             for (int j = 0; j < line; j++)
             {
                 for (int i = 0; i < row; i++)
                 {
                     if (gridList[i][j].Item == null)
                     {
-                        isNap = false;
+                        isFull = false;
                         gridList[i][j].CallOutNotNull();
                     }
                 }
@@ -670,7 +670,7 @@ public class UIBoard : UIBase
                     // down to 25 on the next tick.
                     DataMgr.Ins.UserData.stepNumber =
                         DataMgr.Ins.UserData.stepNumber >= 25 ? 25 : DataMgr.Ins.UserData.stepNumber;
-                    UpdataFishCount();
+                    UpdateStepCount();
                 }
             }
 
@@ -744,7 +744,7 @@ public class UIBoard : UIBase
     /// <summary>
     /// 更新体力数量到UI
     /// </summary>
-    public void UpdataFishCount()
+    public void UpdateStepCount()
     {
         value.text = DataMgr.Ins.UserData.stepNumber.ToString();
     }
