@@ -281,8 +281,8 @@ public class UIMainBuilding : UIBase
             int numSibling = 0;
             foreach (var staffId in list.Keys)
             {
-                var alarmClone = parent.GetChild(numSibling);
-                SetTemplate(alarmClone,list[staffId], isRecruit);
+                var itemClone = parent.GetChild(numSibling);
+                SetTemplate(itemClone,list[staffId], isRecruit);
                 numSibling++;
                 
             }
@@ -302,8 +302,8 @@ public class UIMainBuilding : UIBase
                     }
                     else
                     {
-                        var alarmClone = GameObject.Instantiate(template.gameObject, parent, false).GetComponent<Transform>();
-                        SetTemplate(alarmClone, staff, isRecruit);
+                        var itemClone = GameObject.Instantiate(template.gameObject, parent, false).GetComponent<Transform>();
+                        SetTemplate(itemClone, staff, isRecruit);
                     }
                 }
             }
@@ -426,19 +426,19 @@ public class UIMainBuilding : UIBase
             }
             else
             {
-                bool id = false;
-                Dictionary<string, object> d2;
+                bool sameTypeOwned = false;
+                Dictionary<string, object> ownedStaff;
                 foreach (var i in DataMgr.Ins.UserData.staffIds.Keys)
                 {
-                    d2 = TableDataMgr.Ins.staffList[int.Parse(i)];
-                    if(int.Parse(recruitStaff["staff_type"].ToString()) == int.Parse(d2["staff_type"].ToString()))
+                    ownedStaff = TableDataMgr.Ins.staffList[int.Parse(i)];
+                    if(int.Parse(recruitStaff["staff_type"].ToString()) == int.Parse(ownedStaff["staff_type"].ToString()))
                     {
-                        id = true;
+                        sameTypeOwned = true;
                         DataMgr.Ins.UserData.staffIds[i] += int.Parse((TableDataMgr.Ins.recruitList[recruitStaffId]["replace"] as string[])[1]);
                         break;
                     }
                 }
-                if(!id)
+                if(!sameTypeOwned)
                 {
                     DataMgr.Ins.UserData.staffIds.Add(recruitStaffId + "", 0);
                     
