@@ -185,22 +185,22 @@ public class POPInfo : UIBase
                     int type = i.Key;
                     int count = i.Value;
                     Sprite sprite = null;
-                    // Types 1 to 5 map to item icons. Other types are skipped and get no clone.
+                    // The five ThreeType kinds map to item icons. Other types are skipped and get no clone.
                     switch (type)
                     {
-                        case 1:
+                        case (int)ThreeType.Chao:
                             sprite = Resources.Load<Sprite>("Res/UIBoard/img_xiaochu_chao1");
                             break;
-                        case 2:
+                        case (int)ThreeType.Jian:
                             sprite = Resources.Load<Sprite>("Res/UIBoard/img_xiaochu_jian1");
                             break;
-                        case 3:
+                        case (int)ThreeType.Kao:
                             sprite = Resources.Load<Sprite>("Res/UIBoard/img_xiaochu_kao1");
                             break;
-                        case 4:
+                        case (int)ThreeType.Zha:
                             sprite = Resources.Load<Sprite>("Res/UIBoard/img_xiaochu_za1");
                             break;
-                        case 5:
+                        case (int)ThreeType.Zheng:
                             sprite = Resources.Load<Sprite>("Res/UIBoard/img_xiaochu_zhen1");
                             break;
                     }

@@ -292,7 +292,7 @@ public class UIKitchen : UIBase
         List<int> foodListId = DataMgr.Ins.UserData.getUserUnlockFoodList();
         //解锁的菜品根据鱼来分
         Dictionary<int, List<int>> fishMap = new Dictionary<int, List<int>>();
-        List<int> cell1 = new List<int>();
+        List<int> ownedFishIds = new List<int>();
         List<int> resultFishId = new List<int>();
         //解锁的鱼种id和菜谱id
         for (int i = 0; i < foodListId.Count; i++)
@@ -328,18 +328,18 @@ public class UIKitchen : UIBase
             // treated as missing.
             if (userFishId.ContainsKey(key.Key) && userFishId[key.Key] > 0)
             {
-                cell1.Add(key.Key);
+                ownedFishIds.Add(key.Key);
             }
         }
         //如果玩家拥有3个解锁了菜谱的鱼，随机取3个
-        if (cell1.Count < 3)
+        if (ownedFishIds.Count < 3)
         {
             //如果不足3个，则取解锁菜谱的全部和未解锁菜谱中随机补充
-            int len = 3 - cell1.Count;
+            int len = 3 - ownedFishIds.Count;
             List<int> currentFishIdList = new List<int>();
             foreach (var fish in fishMap)
             {
-                if (cell1.Contains(fish.Key))
+                if (ownedFishIds.Contains(fish.Key))
                 {
                     resultFishId.Add(fish.Key);
                 }
@@ -370,9 +370,9 @@ public class UIKitchen : UIBase
             //当前为3个
             for (int i = 0; i < 3; i++)
             {
-                int curRand = UnityEngine.Random.Range(0, cell1.Count);
-                resultFishId.Add(cell1[curRand]);
-                cell1.Remove(cell1[curRand]);
+                int curRand = UnityEngine.Random.Range(0, ownedFishIds.Count);
+                resultFishId.Add(ownedFishIds[curRand]);
+                ownedFishIds.Remove(ownedFishIds[curRand]);
             }
         }
 
@@ -631,19 +631,19 @@ public class UIKitchen : UIBase
                 Sprite parImg = null;
                 switch (foodParId)
                 {
-                    case 1:
+                    case (int)ThreeType.Chao:
                         parImg = Resources.Load<Sprite>("Res/UIBoard/img_xiaochu_chao1");
                         break;
-                    case 2:
+                    case (int)ThreeType.Jian:
                         parImg = Resources.Load<Sprite>("Res/UIBoard/img_xiaochu_jian1");
                         break;
-                    case 3:
+                    case (int)ThreeType.Kao:
                         parImg = Resources.Load<Sprite>("Res/UIBoard/img_xiaochu_kao1");
                         break;
-                    case 4:
+                    case (int)ThreeType.Zha:
                         parImg = Resources.Load<Sprite>("Res/UIBoard/img_xiaochu_za1");
                         break;
-                    case 5:
+                    case (int)ThreeType.Zheng:
                         parImg = Resources.Load<Sprite>("Res/UIBoard/img_xiaochu_zhen1");
                         break;
                     default:
