@@ -26,7 +26,7 @@ public class UIGameMain : UIBase
     private Transform taskTmp;
     private Text houseLevelText;
     private Text hotelLevelText;
-    private Text eatshopLevelText;
+    private Text yujuLevelText;
     private Text yuchangLevelText;
     /// <summary>
     /// 跳转按钮模板
@@ -49,7 +49,7 @@ public class UIGameMain : UIBase
         yuchangJinbiTmp = transform.Find("ScrollView/Viewport/Content/img_bg/img_bg_group/img_yuchang/jinbi_group");
         houseLevelText = transform.Find("ScrollView/Viewport/Content/img_bg/img_bg_group/img_house/jindu/level").GetComponent<Text>();
         hotelLevelText = transform.Find("ScrollView/Viewport/Content/img_bg/img_bg_group/img_eat_shop/jindu/level").GetComponent<Text>();
-        eatshopLevelText = transform.Find("ScrollView/Viewport/Content/img_bg/img_bg_group/img_yuju_shop/jindu/level").GetComponent<Text>();
+        yujuLevelText = transform.Find("ScrollView/Viewport/Content/img_bg/img_bg_group/img_yuju_shop/jindu/level").GetComponent<Text>();
         yuchangLevelText = transform.Find("ScrollView/Viewport/Content/img_bg/img_bg_group/img_yuchang/jindu/level").GetComponent<Text>();
         houseBtnTmp = transform.Find("ScrollView/Viewport/Content/obj_btn/btn_enter/btn_house");
         hotelBtnTmp = transform.Find("ScrollView/Viewport/Content/obj_btn/btn_enter/btn_eat_shop");
@@ -518,7 +518,7 @@ public class UIGameMain : UIBase
 
         houseLevelText.text = "LV." + lvList[0].text;
         hotelLevelText.text = "LV." + lvList[1].text;
-        eatshopLevelText.text = "LV." + lvList[2].text;
+        yujuLevelText.text = "LV." + lvList[2].text;
         yuchangLevelText.text = "LV." + lvList[4].text;
         // Once a building reaches level 3 its image switches to the upgraded sprite. The sprites
         // are loaded from Resources by path, so those files must exist there.
