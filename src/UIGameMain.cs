@@ -264,30 +264,30 @@ public class UIGameMain : UIBase
         // stored 120 plus a profit of 15 gives 135. A building whose profit is zero or less is
         // left as it is.
         Timer.Start("min_income", 60f, () => {
-            int hoteItime= DataMgr.Ins.UserData.GetHotelMinPofit();
-            if(hoteItime > 0)
+            int hotelProfit= DataMgr.Ins.UserData.GetHotelMinPofit();
+            if(hotelProfit > 0)
             {
 
                 int income = DataMgr.Ins.UserData.getBuildIncome(HOTEL_NAME);
-                income += hoteItime;
+                income += hotelProfit;
                 DataMgr.Ins.UserData.setBuildIncome(HOTEL_NAME, income);
                 showShouyi(hotelShouyiTmp, income);
             }
-            int goroundTime = DataMgr.Ins.UserData.GetGroundlMinPofit();
-            if (goroundTime > 0)
+            int groundProfit = DataMgr.Ins.UserData.GetGroundlMinPofit();
+            if (groundProfit > 0)
             {
 
                 int income = DataMgr.Ins.UserData.getBuildIncome(GROUND_NAME);
-                income += goroundTime;
+                income += groundProfit;
                 DataMgr.Ins.UserData.setBuildIncome(GROUND_NAME, income);
                 showShouyi(groundShouyiTmp, income);
             }
-            int gearTime= DataMgr.Ins.UserData.GetFishingGearMinPofit();
-            if (gearTime > 0)
+            int gearProfit= DataMgr.Ins.UserData.GetFishingGearMinPofit();
+            if (gearProfit > 0)
             {
 
                 int income = DataMgr.Ins.UserData.getBuildIncome(GEAR_NAME);
-                income += gearTime;
+                income += gearProfit;
                 DataMgr.Ins.UserData.setBuildIncome(GEAR_NAME, income);
                 showShouyi(gearShouyiTmp, income);
             }
