@@ -404,13 +404,13 @@ public class UIGameMain : UIBase
     {
         hotelBtnTmp.gameObject.SetActive(false);
         closeBtnTmp.gameObject.SetActive(false);
-        UIMgr.Ins.OpenUI((UIForm)Enum.Parse(typeof(UIForm), UIForm.UIKitchen.ToString()));
+        UIMgr.Ins.OpenUI(UIForm.UIKitchen);
     }
     public void ShowUIFishingGear()
     {
         yujuBtnTmp.gameObject.SetActive(false);
         closeBtnTmp.gameObject.SetActive(false);
-        UIMgr.Ins.OpenUI((UIForm)Enum.Parse(typeof(UIForm), UIForm.UIFishingGear.ToString()));
+        UIMgr.Ins.OpenUI(UIForm.UIFishingGear);
     }
     public void ShowUIFishingGround()
     {
