@@ -813,7 +813,7 @@ public class Player
                             // order, so the order of PlayerDemand must not change. A FISHING roll
                             // that gets no free seat is re-rolled between HOTEL and YUJU.
                             int randomFlag = Random.Range(1, 4);
-                            if (randomFlag == 3)
+                            if (randomFlag == (int)PlayerDemand.FISHING)
                             {
                                 fishingSeatNodeId = PlayerManeger.Ins.yudingFishingSeat("Event");
                                 if (fishingSeatNodeId == -1)

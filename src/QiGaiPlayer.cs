@@ -359,7 +359,7 @@ public class QiGaiPlayer
         bClickShow = true;
         moveStatus = QiGaiMoveStauts.STAND;
         // Shows the remaining share of taps. For example, 3 taps out of 10 gives a fill of 0.7.
-        jindutiaoTsf.GetComponent<Image>().fillAmount = (maxClickTimes - clickTimes) / 10f;
+        jindutiaoTsf.GetComponent<Image>().fillAmount = (maxClickTimes - clickTimes) / (float)maxClickTimes;
         xingxingObj.SetActive(true);
         xingxingObj.GetComponent<SkeletonGraphic>().AnimationState.SetAnimation(0, "yishanyishan", false);
         Vector3 newScale = playerTransform.localScale;
