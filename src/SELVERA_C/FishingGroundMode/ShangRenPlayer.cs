@@ -218,10 +218,9 @@ namespace SELVERA_C.FishingGroundMode
         void createWalkPath(PathNode startNode)
         {
             List<PathNode> walkNodes = PathManager.Ins.getAllWalkNode();
-            List<PathNode> newPath = new List<PathNode>();
             int randomIndex = Random.Range(0, walkNodes.Count);
             PathNode randomNode = walkNodes[randomIndex];
-            newPath = PathManager.Ins.GetOnePath(startNode.id, randomNode.id);
+            List<PathNode> newPath = PathManager.Ins.GetOnePath(startNode.id, randomNode.id);
             // A path of one node means start and target coincide; walkPath is left unchanged and
             // Move retries on the next arrival.
             if (newPath.Count > 1)
