@@ -231,11 +231,11 @@ public class ChuanDanPlayer
         else
         {
             PathNode stayNode = PathManager.Ins.GetPathNode(84);
-            int stayLen = UnityEngine.Random.Range(0, 3);
-            if (stayLen == 0)
+            int rStayIndex = UnityEngine.Random.Range(0, 3);
+            if (rStayIndex == 0)
             {
                 stayNode = PathManager.Ins.GetPathNode(81);
-            }else if(stayLen==1)
+            }else if(rStayIndex==1)
             {
                 stayNode = PathManager.Ins.GetPathNode(82);
             }

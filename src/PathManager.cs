@@ -270,8 +270,8 @@ public class PathManager
         if (pathList.Count > 0)
         {
 
-            int randLen = UnityEngine.Random.Range(0, pathList.Count);
-            return pathList[randLen];
+            int randIndex = UnityEngine.Random.Range(0, pathList.Count);
+            return pathList[randIndex];
         }else
         {
             Debug.Log("GetOnePath null!---" + "beginId: " + beginId + " endId:" + endId);
