@@ -421,7 +421,7 @@ public class UIFishingGear : UIBase
         }
         else if (status == 2)
         {
-            item.Find("price").gameObject.SetActive(true); ;
+            item.Find("price").gameObject.SetActive(true);
         }
         else
         {

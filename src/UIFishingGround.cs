@@ -176,15 +176,15 @@ public class UIFishingGround : UIBase
                 tmpGrid.name = item3.Key.ToString();
 
                 UIActivGrid tmpFishGrid = tmpGrid.GetComponent<UIActivGrid>();
-                UIFishingGround.activGridMap.Add((int)item3.Key, tmpFishGrid);
+                UIFishingGround.activGridMap.Add(item3.Key, tmpFishGrid);
             }
-            UIFishingGround.activGridMap[(int)item3.Key].Init((int)item3.Key);
+            UIFishingGround.activGridMap[item3.Key].Init(item3.Key);
         }
 
         foreach (KeyValuePair<int, UIActivGrid> item4 in UIFishingGround.activGridMap)
         {
-            int key = (int)item4.Key;
-            UIActivGrid value = (UIActivGrid)item4.Value;
+            int key = item4.Key;
+            UIActivGrid value = item4.Value;
             // The event start time is stored as Unix seconds under the event id as a string.
             // Remaining time is start + duration - now. For example, 1000 + 600 - 1300 = 300 s
             // left.

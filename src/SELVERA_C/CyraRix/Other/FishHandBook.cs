@@ -94,7 +94,7 @@ namespace SELVERA_C.CyraRix.Other
             water.text = TableDataMgr.Ins.fishList[id]["des"].ToString();
             Icon.sprite = Resources.Load<Sprite>("Res/" + TableDataMgr.Ins.fishList[id]["img"].ToString());
             valu1.text = "+" + TableDataMgr.Ins.fishList[id]["popularity"].ToString();
-            valu2.text ="+" +  TableDataMgr.Ins.fishList[id]["gold_pro_min"].ToString()+"";
+            valu2.text ="+" +  TableDataMgr.Ins.fishList[id]["gold_pro_min"].ToString();
             RefType();
         }
 
