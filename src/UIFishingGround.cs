@@ -130,16 +130,16 @@ public class UIFishingGround : UIBase
     {
         // Rows are created only for keys not yet mapped. Existing fish rows are not re-initialised
         // here.
-        foreach (KeyValuePair<int, Dictionary<string, object>> item1 in TableDataMgr.Ins.fishList)
+        foreach (KeyValuePair<int, Dictionary<string, object>> fish in TableDataMgr.Ins.fishList)
         {
-            if (!UIFishingGround.fishGridMap.ContainsKey(item1.Key))
+            if (!UIFishingGround.fishGridMap.ContainsKey(fish.Key))
             {
                 var tmpGrid = UnityEngine.Object.Instantiate<GameObject>(this.grid1, parent1);
                 tmpGrid.SetActive(true);
-                tmpGrid.name = item1.Key.ToString();
+                tmpGrid.name = fish.Key.ToString();
                 var tmpFishGrid = tmpGrid.GetComponent<UIFishGrid>();
-                UIFishingGround.fishGridMap.Add(item1.Key, tmpFishGrid);
-                UIFishingGround.fishGridMap[item1.Key].Init(item1.Key);
+                UIFishingGround.fishGridMap.Add(fish.Key, tmpFishGrid);
+                UIFishingGround.fishGridMap[fish.Key].Init(fish.Key);
             }
         }
         LayoutRebuilder.ForceRebuildLayoutImmediate(parent1.GetComponent<RectTransform>());
@@ -148,9 +148,9 @@ public class UIFishingGround : UIBase
     public void InitBagView()
     {
         // Unlike fish rows, bag rows are re-initialised on every call so counts stay current.
-        foreach (KeyValuePair<int, int> item2 in DataMgr.Ins.UserData.getUserFishMap())
+        foreach (KeyValuePair<int, int> userFish in DataMgr.Ins.UserData.getUserFishMap())
         {
-            int fishId = item2.Key;
+            int fishId = userFish.Key;
             if (!UIFishingGround.bagGridMap.ContainsKey(fishId))
             {
                 var tmpGrid = UnityEngine.Object.Instantiate<GameObject>(this.grid2, parent2);
@@ -167,24 +167,24 @@ public class UIFishingGround : UIBase
     public void InitActivView()
     {
         startTimer = true;
-        foreach (KeyValuePair<int, Dictionary<string, object>> item3 in TableDataMgr.Ins.fishActiveList)
+        foreach (KeyValuePair<int, Dictionary<string, object>> activity in TableDataMgr.Ins.fishActiveList)
         {
-            if (!UIFishingGround.activGridMap.ContainsKey(item3.Key))
+            if (!UIFishingGround.activGridMap.ContainsKey(activity.Key))
             {
                 var tmpGrid = UnityEngine.Object.Instantiate<GameObject>(this.grid3, parent3);
                 tmpGrid.SetActive(true);
-                tmpGrid.name = item3.Key.ToString();
+                tmpGrid.name = activity.Key.ToString();
 
-                UIActivGrid tmpFishGrid = tmpGrid.GetComponent<UIActivGrid>();
-                UIFishingGround.activGridMap.Add(item3.Key, tmpFishGrid);
+                UIActivGrid tmpActivGrid = tmpGrid.GetComponent<UIActivGrid>();
+                UIFishingGround.activGridMap.Add(activity.Key, tmpActivGrid);
             }
-            UIFishingGround.activGridMap[item3.Key].Init(item3.Key);
+            UIFishingGround.activGridMap[activity.Key].Init(activity.Key);
         }
 
-        foreach (KeyValuePair<int, UIActivGrid> item4 in UIFishingGround.activGridMap)
+        foreach (KeyValuePair<int, UIActivGrid> activGrid in UIFishingGround.activGridMap)
         {
-            int key = item4.Key;
-            UIActivGrid value = item4.Value;
+            int key = activGrid.Key;
+            UIActivGrid value = activGrid.Value;
             // The event start time is stored as Unix seconds under the event id as a string.
             // Remaining time is start + duration - now. For example, 1000 + 600 - 1300 = 300 s
             // left.
