@@ -101,19 +101,19 @@ public class UIBag : UIBase
     /// </summary>
     public void InitBagView()
     {
-        foreach (var VARIABLE in DataMgr.Ins.UserData.getUserFishMap())
+        foreach (var userFish in DataMgr.Ins.UserData.getUserFishMap())
         {
             // bagGridMap is static and keyed by fish id, so each fish gets one cell across visits
             // and no duplicates are made. Fish removed from the save keep their cell.
-            if (!bagGridMap.ContainsKey(VARIABLE.Key))
+            if (!bagGridMap.ContainsKey(userFish.Key))
             {
                 var obj = Instantiate(grid1, parent1);
                 obj.SetActive(true);
-                obj.name = VARIABLE.Key.ToString();
+                obj.name = userFish.Key.ToString();
                 var g = obj.GetComponent<UIBagGrid>();
-                bagGridMap.Add(VARIABLE.Key,g);
+                bagGridMap.Add(userFish.Key,g);
             }
-            bagGridMap[VARIABLE.Key].Init(VARIABLE.Key);
+            bagGridMap[userFish.Key].Init(userFish.Key);
         }
 
         // Forces the layout to update at once so the scroll content size includes the newly added
