@@ -17,7 +17,7 @@ public class UIChoose : UIBase
     private static int sceneid = 1;
     private GameObject scroll;
     public static int sceneId { get => sceneid; set => sceneid = value; }
-    private bool isOpen = false;
+    private bool isMoving = false;
     public override void OnInti()
     {
         table = TableDataMgr.Ins.fishingList;
@@ -104,9 +104,9 @@ public class UIChoose : UIBase
                     btn.onClick.RemoveAllListeners();
                     btn.onClick.AddListener(() =>
                     {
-                        // isOpen is true while the strip is moving, so clicks are ignored
+                        // isMoving is true while the strip is moving, so clicks are ignored
                         // mid-slide or mid-drag.
-                        if (!isOpen)
+                        if (!isMoving)
                         {
                             // A card counts as selected only when it is centred, with world x
                             // within 0.1 of 0. Tapping an off-centre card slides it to the centre
@@ -124,12 +124,12 @@ public class UIChoose : UIBase
                             }
                             else
                             {
-                                isOpen = true;
+                                isMoving = true;
                                 // Moving the group by the card's offset puts the card at x 0. For
                                 // example, with the group at 3 and the card at 1.2, the group goes
                                 // to 1.8.
                                 float dis = group.transform.position.x - btn.transform.position.x;
-                                group.transform.DOMoveX(dis, 0.2f).OnComplete(() => { isOpen = false; });
+                                group.transform.DOMoveX(dis, 0.2f).OnComplete(() => { isMoving = false; });
 
                             }
                         }
@@ -178,9 +178,9 @@ public class UIChoose : UIBase
                         else
                         {
 
-                            isOpen = true;
+                            isMoving = true;
                             float dis = group.transform.position.x - obj.transform.position.x;
-                            group.transform.DOMoveX(dis, 0.2f).OnComplete(() => { isOpen = false; });
+                            group.transform.DOMoveX(dis, 0.2f).OnComplete(() => { isMoving = false; });
                         }
 
                     });
@@ -204,7 +204,7 @@ public class UIChoose : UIBase
     {
         // This runs only while moving. Scale is 1 at x 0 and falls by 0.15 per 2.25 units, so x =
         // 2.25 gives 0.85.
-        if (isOpen)
+        if (isMoving)
         {
             foreach (var item in itemList)
             {
@@ -234,7 +234,7 @@ public class UIChoose : UIBase
 
     public void OnBeginDrag(BaseEventData baseEventData)
     {
-        isOpen = true;
+        isMoving = true;
     }
     public void OnDragIng(BaseEventData baseEventData)
     {
@@ -260,10 +260,10 @@ public class UIChoose : UIBase
         group.transform.DOMoveX(dis, 0.2f).OnComplete(() =>
         {
 
-            // Clearing isOpen stops Update from rescaling, and the snapped card's panel is forced
+            // Clearing isMoving stops Update from rescaling, and the snapped card's panel is forced
             // visible.
             sc.transform.Find("IB").gameObject.SetActive(true);
-            isOpen = false;
+            isMoving = false;
         });
     }
 }
