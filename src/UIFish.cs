@@ -599,7 +599,7 @@ public class UIFish : UIBase
          {
              Timer.Remove("panganDelay");
              StopPiao("2");
-             Vector2 v3 = new Vector2();
+             Vector2 curV = new Vector2();
              float disX = Tools.CalDistance(startV, endV);
              float angleX = Tools.calcAngle(new Vector2(), startV);
              // The control point is 1.5× the throw distance out, at 160° from the start direction,
@@ -612,8 +612,8 @@ public class UIFish : UIBase
                  // Steps of 0.2 every 0.06 s reach 1 after 5 ticks, about 0.3 s of flight. bezierT
                  // is reset on landing so the next cast starts from 0.
                  bezierT += 0.2f;
-                 v3 = BezierMath.BezierPoint(startV, middleV, endV, bezierT);
-                 piaoBox.transform.localPosition = v3;
+                 curV = BezierMath.BezierPoint(startV, middleV, endV, bezierT);
+                 piaoBox.transform.localPosition = curV;
 
                  if (bezierT >= 1)//抛竿结束处理水花等
                  {
