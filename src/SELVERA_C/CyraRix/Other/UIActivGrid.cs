@@ -106,9 +106,9 @@ namespace SELVERA_C.CyraRix.Other
         public void JihuoRef()
         {
             // 获取当前时间
-            TimeSpan t1 = DateTime.Now - new DateTime(1970, 1, 1, 0, 0, 0, 0);
+            TimeSpan timeSpan = DateTime.Now - new DateTime(1970, 1, 1, 0, 0, 0, 0);
              //传入一个时间，来激活钓活动
-            DataMgr.Ins.UserData.activeList.Add(gameObject.name, (int)Convert.ToInt64(t1.TotalSeconds));
+            DataMgr.Ins.UserData.activeList.Add(gameObject.name, (int)Convert.ToInt64(timeSpan.TotalSeconds));
             // A fresh activation starts from the full table duration.
             RefTimer((int)TableDataMgr.Ins.fishActiveList[int.Parse(gameObject.name)]["time"]);
 
