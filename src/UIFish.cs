@@ -433,8 +433,7 @@ public class UIFish : UIBase
     {
         Vector2 tempV = new Vector2();
         Vector3 tempV3 = new Vector3();
-        float num = 0;
-        num = int.Parse(fish.name.Split('_')[1]);
+        float num = int.Parse(fish.name.Split('_')[1]);
 
         if (num % 4 == 0)
         {
@@ -577,12 +576,10 @@ public class UIFish : UIBase
         HideBoWen();
         roleAni.CrossFade("throw");
 
-        float dis = 0;
-        float angle = 90;
         // Distance = charge × (box height + 230). For example, charge 0.5 in a 1200-high box gives
         // 715 units.
-        dis = paoganDis * fishBoxH + 230 * paoganDis;
-        angle = UnityEngine.Random.Range(70, 110);
+        float dis = paoganDis * fishBoxH + 230 * paoganDis;
+        float angle = UnityEngine.Random.Range(70, 110);
         // Measured from 230 below the bottom edge, at a random angle of 70 to 110 degrees, so the
         // float lands roughly straight up from the character.
         endV = Tools.calRingPoint(new Vector2(0, -fishBoxH / 2 - 230), dis, angle);
